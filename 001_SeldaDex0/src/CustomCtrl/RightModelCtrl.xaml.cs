@@ -1,0 +1,36 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using SeldaDex._0.InterFace;
+using SeldaDex._0.ViewModels;
+using SeldaDex._0.EnumLib;
+
+namespace SeldaDex._0.CustomCtrl
+{
+    public partial class RightModelCtrl : UserControl, ModelInterface
+    {
+        /// <summary>
+        /// The six tiles are added in index order, so ItemArray[n] is Item n even though the XAML
+        /// declares Item2 and Item3 before Item1.
+        /// </summary>
+        public RightModelCtrl()
+        {
+            InitializeComponent();
+            
+            this.ModelView = new ModelItemView(ModelItemView.TModelStyle.ERightUpStyle);
+            this.ModelView.ItemArray.Add(Item0);
+            this.ModelView.ItemArray.Add(Item1);
+            this.ModelView.ItemArray.Add(Item2);
+            this.ModelView.ItemArray.Add(Item3);
+            this.ModelView.ItemArray.Add(Item4);
+            this.ModelView.ItemArray.Add(Item5);
+        }
+
+        public ModelItemView ModelView
+        {
+            get;
+            set;
+        }
+    }
+}

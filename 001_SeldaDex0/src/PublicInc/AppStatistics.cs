@@ -1,0 +1,13 @@
+using System;
+
+namespace SeldaDex._0.PublicInc
+{
+    /// <summary>
+    /// Key names and app key used for analytics and for storing the device uid.
+    /// </summary>
+    public class AppStatistics
+    {
+        static public String DiversUID = "DiversUID";
+        static public String UMentKey = "YOUR_UMENG_APP_KEY";
+    }
+}

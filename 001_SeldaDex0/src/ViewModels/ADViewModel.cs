@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using Newtonsoft.Json.Linq;
+using SeldaDex._0.EngineLib;
+using SeldaDex._0.InterFace;
+using SeldaDex._0.Model;
+using SeldaDex._0.EnumLib;
+using System.IO;
+using System.Windows;
+using SeldaDex._0.ViewModels;
+using System.Threading;
+
+namespace SeldaDex._0.ViewModels
+{
+    /// <summary>
+    /// Fills the banner with the final data entry first, then the local slide, then every entry for
+    /// this product, then the same local slide again.
+    /// </summary>
+    public class ADViewModel : WebCommonParams
+    {
+        public List<ADModel> _adViewModel { get; set; }
+
+        private ADinterface AdControl;
+
+        public ADViewModel(ADinterface ad)
+        {
+            _adViewModel = new List<ADModel>();
+            AdControl = ad;
+        }
+
+        private string KAdPar
+        {
+            get
+            {
+                string param = WebCommonParams.CMSHTTPFORM[16].HttpUrl + "?" + PublicParmerts();
+                param += "&platform=WP7";
+                return param;
+            }
+        }
+        public void LoadAD()
+        {
+            WebClient webLoad = new WebClient();
+            //Json获得成功执行方法
+            webLoad.OpenReadCompleted += new OpenReadCompletedEventHandler(webLoad_OpenReadCompleted);
+            webLoad.OpenReadAsync(new Uri(KServerURL2 + KAdPar, UriKind.Absolute));
+        }
+
+        private ADModel GetADModel(JObject jobj)
+        {
+            ADModel adModle = new ADModel();
+            adModle.ImageURL = jobj["ad_image"].ToString();
+            adModle.Text = jobj["ad_name"].ToString();
+            // URL keeps the raw ad_url for the parameter lookups below; only the website type
+            // replaces Link with its targetUrl.
+            adModle.URL = adModle.Link = jobj["ad_url"].ToString();
+            // An unknown or missing type leaves Type at its default and Link equal to the raw
+            // ad_url.
+            switch (Helper.GetUrlParameter(adModle.URL, "type"))
+            {
+                case "weibo":
+                    adModle.Type = ADType.EWeibo;
+                    adModle.UserName = Helper.GetUrlParameter(adModle.URL, "uid");
+                    adModle.Password = Helper.GetUrlParameter(adModle.URL, "pwd");
+                    break;
+                case "website":
+                    adModle.Type = ADType.EWebsite;
+                    adModle.Link = Helper.GetUrlParameter(adModle.URL, "targetUrl");
+                    break;
+                case "app":
+                    adModle.Type = ADType.EApp;
+                    adModle.ID = Helper.GetUrlParameter(adModle.URL, "id");
+                    break;
+                case "cms":
+                    adModle.Type = ADType.ECms;
+                    adModle.ID = Helper.GetUrlParameter(adModle.URL, "id");
+                    break;
+                default:
+                    break;
+            }
+            return adModle;
+
+        }
+
+        void webLoad_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
+        {
+            // A request error or a missing stream reports LoadError and adds nothing.
+            if (e != null && e.Error != null || e.Result == null)
+            {
+                AdControl.LoadError();
+                return;
+            }
+            StreamReader cmsResUrlSR = new StreamReader(e.Result);
+            string resData = cmsResUrlSR.ReadToEnd();
+            JObject jrd = JObject.Parse(resData);
+            if (jrd["status"].ToString() != "ok")
+            {
+                AdControl.LoadError();
+                return;
+            }
+            JArray jrdlist = jrd["data"] as JArray;
+            // Taken from the final element without checking productId, so it can be an entry the
+            // loop below skips.
+            ADModel lastmodel=GetADModel(jrdlist[jrdlist.Count - 1] as JObject);
+            _adViewModel.Add(lastmodel);
+            // Items go into _adViewModel at once, but the control receives them in the order these
+            // UI-thread calls are queued.
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+               AdControl.Add(lastmodel);
+            });
+            // A 100 ms pause between additions.
+            System.Threading.Thread.Sleep(100);
+
+            ADModel admodel = new ADModel();
+            admodel.Text = "软件推荐";
+            admodel.ImageURL = "/Resources/Images/software.jpg";
+            admodel.Type = ADType.ELocal;
+            admodel.Link = "/ViewPages/SoftWareRecommend.xaml";
+            _adViewModel.Add(admodel);
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                AdControl.Add(admodel);
+            });
+
+
+            for (int i = 0; i < jrdlist.Count; i++)
+            {
+                // model is declared inside the loop, so each queued delegate adds its own entry.
+                ADModel model = GetADModel(jrdlist[i] as JObject);
+                if (Helper.GetUrlParameter(model.URL, "productId") == CmsCommonParams.KProductId)
+                {
+                    _adViewModel.Add(model);
+                    Deployment.Current.Dispatcher.BeginInvoke(() =>
+                    {
+                        AdControl.Add(model);
+                    });
+                    System.Threading.Thread.Sleep(100);
+                }
+
+            }
+            // Counts entries before the trailing local slide, minus one; with 3 matching entries
+            // that is 5 - 1 = 4.
+            AdControl.Count=_adViewModel.Count-1;
+            _adViewModel.Add(admodel);
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                AdControl.Add(admodel);
+            });
+            // Called once the final Add is queued, not necessarily after it has run.
+            AdControl.StartTime();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using SeldaDex._0.ViewModels;
+
+namespace SeldaDex._0.ViewPages
+{
+    public partial class SoftWareRecommend : PhoneApplicationPage
+    {
+        private SoftWareRecommendViewModel _sofrview = null;
+
+        public SoftWareRecommend()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            UmengSDK.UmengAnalytics.onPageEnd("SoftWareRecommend");
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            // The page can be navigated to again when returning from elsewhere; the view model is
+            // built once, so data and page-start analytics are not repeated.
+            base.OnNavigatedTo(e);
+            if (_sofrview != null)
+                return;
+            UmengSDK.UmengAnalytics.onPageStart("SoftWareRecommend");
+
+            this._sofrview = new SoftWareRecommendViewModel(SoftWareView, ProgressBar);
+
+            // A freshly built view model is normally empty, so this usually falls through to the
+            // first-page load.
+            if (_sofrview.IsDataLoaded)
+                return;
+            _sofrview.LoadFirstPage();
+            SoftWareView.IsShowTip = true;
+        }
+
+    }
+}

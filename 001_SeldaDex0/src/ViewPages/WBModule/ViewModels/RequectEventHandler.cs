@@ -1,0 +1,9 @@
+using Newtonsoft.Json.Linq;
+
+namespace SeldaDex._0.ViewPages.WBModule.ViewModels
+{
+    /// <summary>
+    /// Receives the parsed JSON response object.
+    /// </summary>
+    public delegate void RequectEventHandler(JObject jarray);
+}
