@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using SeldaDex._0.ViewModel;
 using SeldaDex._0.EnumLib;
 using SeldaDex._0.ViewModels;
 using SeldaDex._0.PublicInc;
@@ -10,12 +9,12 @@ using SeldaDex._0.PublicInc;
 namespace SeldaDex._0.EngineLib
 {
     /// <summary>
-    /// Requests image posts from the server; the event hides the base one, so listeners must attach
-    /// here.
+    /// Requests image posts from the server; listeners attach to its own HttpLoaderComplete event
+    /// (the base class declares only the delegate type).
     /// </summary>
     public class CartoonHelper:WebCommonParams
     {
-        public new event WebCommonParams.HttpLoaderCompleteEventHandler HttpLoaderComplete;
+        public event WebCommonParams.HttpLoaderCompleteEventHandler HttpLoaderComplete;
         public bool IsBusy { get; private set; }
 
         public CartoonHelper()

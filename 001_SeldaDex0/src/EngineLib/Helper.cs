@@ -17,7 +17,6 @@ using System.Windows.Resources;
 using Microsoft.Phone.Controls;
 using SeldaDex._0.EnumLib;
 using SeldaDex._0.CustomCtrl;
-using SeldaDex._0.ParserLib;
 using SeldaDex._0.PublicInc;
 using SeldaDex._0.ViewModels;
 using SeldaDex._0.Resources.Strings;
@@ -631,7 +630,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns></returns>
         public static string Encode(string strText)
         {
-            return HttpUtility.UrlEncode(strText);
+            return System.Net.HttpUtility.UrlEncode(strText);
         }
 
         /// <summary>

@@ -15,8 +15,4 @@ namespace SeldaDex._0.EngineLib
     public delegate void ImageDecodeCompleteEventHandle(object sender);
     public delegate void ImageDownloadCompleteEventHandler(Boolean IsSuccess);
     public delegate void DownloadProgressChangedEventHandle(int num);
-    /// <summary>
-    /// open tells whether the connection to the server succeeded.
-    /// </summary>
-    public delegate void ConnectionServerEventCompleted(Boolean open);
 }

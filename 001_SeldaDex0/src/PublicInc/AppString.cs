@@ -1,4 +1,3 @@
-using SeldaDex._0.CommonLib;
 using System;
 using System.Reflection;
 

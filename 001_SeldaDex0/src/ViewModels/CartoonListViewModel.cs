@@ -8,7 +8,6 @@ using SeldaDex._0.PublicInc;
 using SeldaDex._0.ViewPages.CMSModule.ViewModles;
 using System.IO;
 using SeldaDex._0.EngineLib;
-using SeldaDex._0.CommonLib;
 using System.Windows.Resources;
 
 namespace SeldaDex._0.ViewModels

@@ -14,7 +14,6 @@ using SeldaDex._0.ViewModels;
 using SeldaDex._0.EngineLib;
 using Microsoft.Phone.Net.NetworkInformation;
 using SeldaDex._0.CustomCtrl;
-using SeldaDex._0.ViewPages.CMSModule.Bussiness;
 using SeldaDex._0.ViewPages.CMSModule.ViewModles;
 using SeldaDex._0.EnumLib;
 using SeldaDex._0.InterFace;

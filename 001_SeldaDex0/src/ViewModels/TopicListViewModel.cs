@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Microsoft.Phone.Controls;
 using Newtonsoft.Json.Linq;
 using SeldaDex._0.EngineLib;
-using SeldaDex._0.Helpers;
 using SeldaDex._0.InterFace;
 using SeldaDex._0.Model;
 using SeldaDex._0.Resources.Strings;

@@ -3,7 +3,7 @@ using Microsoft.Phone.Shell;
 using SeldaDex._0.CustomCtrl;
 using SeldaDex._0.EngineLib;
 using SeldaDex._0.ViewPages.WBModule.ViewModels;
-using SeldaDex._0.ViewPages.WBModule.ViewModels.WBColumn;
+using Column = SeldaDex._0.ViewPages.WBModule.ViewModels.WBColumn.Column;
 
 namespace SeldaDex._0.ViewPages.WBModule
 {

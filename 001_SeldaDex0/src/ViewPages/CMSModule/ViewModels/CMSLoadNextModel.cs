@@ -2,7 +2,6 @@ using SeldaDex._0.EngineLib;
 using SeldaDex._0.EnumLib;
 using SeldaDex._0.Resources.Strings;
 using SeldaDex._0.PublicInc;
-using SeldaDex._0.ViewPages.WpplusModule.ViewModel;
 using SeldaDex._0.ViewPages.CMSModule.ViewModles;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

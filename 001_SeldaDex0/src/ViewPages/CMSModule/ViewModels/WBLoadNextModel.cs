@@ -4,7 +4,7 @@ using SeldaDex._0.EnumLib;
 using SeldaDex._0.PublicInc;
 using SeldaDex._0.ViewModels;
 using SeldaDex._0.ViewPages.CMSModule.ViewModles;
-using SeldaDex._0.ViewPages.WBModule.ViewModels.WBColumn;
+using SeldaDex._0.ViewPages.WBModule.ViewModels;
 using Newtonsoft.Json;
 using QCSinaHelper;
 using System;
@@ -19,7 +19,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
     /// </summary>
     public class WBLoadNextModel : LoadNextPageModel
     {
-        private Column wbColumn;
+        private WBColumn.Column wbColumn;
         private SinaWeibo _sina;
         private int iPageNum;
         private int iTotalPage;

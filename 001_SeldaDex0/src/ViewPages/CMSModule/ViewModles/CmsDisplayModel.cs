@@ -56,11 +56,11 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModles
             switch (strType)
             {
                 case "CmsMultProduct":
-                    PageManager.Peek().ParentElem = Helper.LoadSetting<CmsMultProduct>(strID);
+                    PageManager.Peek().ParentElem = Helper.LoadSetting<CmsResDataModel>(strID) as CmsMultProduct;
                     break;
                 case "CmsProduct":
                 default:
-                    PageManager.Peek().ParentElem = Helper.LoadSetting<CmsProduct>(strID);
+                    PageManager.Peek().ParentElem = Helper.LoadSetting<CmsResDataModel>(strID) as CmsProduct;
                     break;
             }
 

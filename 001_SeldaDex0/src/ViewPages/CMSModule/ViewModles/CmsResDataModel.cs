@@ -7,6 +7,8 @@ using SeldaDex._0.ViewModels;
 namespace SeldaDex._0.ViewPages.CMSModule.ViewModles
 {
     [DataContract]
+    [KnownType(typeof(CmsProduct))]
+    [KnownType(typeof(CmsMultProduct))]
     public class CmsResDataModel : WebResItemViewModel
     {
         /// <summary>

@@ -11,7 +11,6 @@ using Microsoft.Phone.Controls;
 using QCSinaHelper;
 using SeldaDex._0.PublicInc;
 using SeldaDex._0.CustomCtrl;
-using SeldaDex._0.ViewPages.CMSModule.Bussiness;
 using SeldaDex._0.InterFace;
 using SeldaDex._0.Resources.Strings;
 using System.IO.IsolatedStorage;

@@ -8,7 +8,6 @@ using SeldaDex._0.ViewModels;
 using System.IO.IsolatedStorage;
 using QCSinaHelper;
 using SeldaDex._0.CustomCtrl;
-using SeldaDex._0.ViewPages.CMSModule.Bussiness;
 using SeldaDex._0.InterFace;
 using SeldaDex._0.EngineLib;
 using Microsoft.Xna.Framework;

@@ -12,7 +12,7 @@ using SeldaDex._0.ViewModels;
 using System.IO.IsolatedStorage;
 using QCSinaHelper;
 using SeldaDex._0.CustomCtrl;
-using SeldaDex._0.ViewPages.CMSModule.Bussiness;
+using Strings = SeldaDex._0.Resources.Strings;
 using SeldaDex._0.InterFace;
 using SeldaDex._0.EngineLib;
 using Microsoft.Xna.Framework;
