@@ -127,7 +127,7 @@ namespace PhoneHost
             }
         }
 
-        // Runs a of the UI thread unless a message box holds it (then the state is read as it stands).
+        // Runs a on the UI thread unless a message box holds it (then the state is read as it stands).
         static void OnUI(Action a)
         {
             if (Phone.OpenMessageBox != null) a(); else UIThread.Invoke(a);
@@ -149,6 +149,7 @@ namespace PhoneHost
                     {
                         var box = Named(frame, Arg(p, 1)) as TextBox ?? throw new InvalidOperationException(p[1] + " is not a TextBox");
                         var value = p.Length > 2 ? p[2] : "";
+                        if (box.MaxLength > 0 && value.Length > box.MaxLength) value = value.Substring(0, box.MaxLength);
                         Post(() => { box.Focus(); box.Text = value; });
                         break;
                     }
@@ -181,6 +182,7 @@ namespace PhoneHost
                         break;
                     }
                 case "back":
+                    if (Phone.OpenMessageBox != null) { Phone.Answer(false); break; }
                     Post(() =>
                     {
                         if (frame == null || !frame.BackKey()) return;
@@ -222,9 +224,14 @@ namespace PhoneHost
                     break;
                 case "ok":
                 case "cancel":
-                    if (Phone.OpenMessageBox == null) Out.WriteLine("[host] no message box is open");
-                    else Phone.Answer(p[0] == "ok");
-                    break;
+                    {
+                        // A box that a late answer from the network brings up is waited for.
+                        var sw = Stopwatch.StartNew();
+                        while (Phone.OpenMessageBox == null && !_ended && sw.ElapsedMilliseconds < SettleMs) Thread.Sleep(20);
+                        if (Phone.OpenMessageBox == null) Out.WriteLine("[host] no message box is open");
+                        else Phone.Answer(p[0] == "ok");
+                        break;
+                    }
                 case "wait":
                     Thread.Sleep(int.Parse(Arg(p, 1)));
                     break;
@@ -244,12 +251,14 @@ namespace PhoneHost
             return roots;
         }
 
-        static IEnumerable<DependencyObject> Tree(DependencyObject e, bool all)
+        // The subtree of e; parts hidden as "collapsed" (or also "offscreen", when onScreen) are left out unless all.
+        static IEnumerable<DependencyObject> Tree(DependencyObject e, bool all, bool onScreen = true)
         {
             yield return e;
-            if (!all && Hidden(e) != null) yield break;
+            var hidden = all ? null : Hidden(e);
+            if (hidden == "collapsed" || (hidden != null && onScreen)) yield break;
             foreach (var c in Children(e))
-                foreach (var d in Tree(c, all)) yield return d;
+                foreach (var d in Tree(c, all, onScreen)) yield return d;
         }
 
         // Children as the user sees them: an items control shows its item containers, a content control its content.
@@ -264,12 +273,13 @@ namespace PhoneHost
             }
         }
 
-        static IEnumerable<DependencyObject> Visible(PhoneApplicationFrame frame) => Roots(frame).SelectMany(r => Tree(r, false)).ToList();
+        static IEnumerable<DependencyObject> Visible(PhoneApplicationFrame frame, bool onScreen = true) => Roots(frame).SelectMany(r => Tree(r, false, onScreen)).ToList();
 
         static UIElement Named(PhoneApplicationFrame frame, string name)
         {
             UIElement found = null;
-            OnUI(() => found = Visible(frame).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name));
+            // On screen first, then on the other pivot items (as if swiped there).
+            OnUI(() => found = Visible(frame).Concat(Visible(frame, false)).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name));
             return found ?? throw new InvalidOperationException("no element named " + name);
         }
 
@@ -340,7 +350,7 @@ namespace PhoneHost
             var hidden = Hidden(e);
             if (hidden != null) line += " " + hidden;
             Out.WriteLine(line);
-            if (hidden != null) return;
+            if (hidden == "collapsed") return;
             foreach (var ch in Children(e)) Print(ch, depth + 1);
         }
     }

@@ -114,9 +114,9 @@ namespace SeldaDex._0.CustomCtrl
             }
             else if (model.ModelView.VisualItemNum >= ModelItemView.KTemplateElemNum)
             {
-                // A new left control follows a full right-styled one, and a right control follows a
-                // left-styled one, so the two alternate; the left control is always given last = false.
-                if (model.ModelView.ModelStyle == ModelItemView.TModelStyle.ERightUpStyle)
+                // A new left control is added when the full last one is left-styled, and a right
+                // control otherwise; the left control is always given last = false.
+                if (model.ModelView.ModelStyle == ModelItemView.TModelStyle.ELeftUpStyle)
                 {
                     //model布局添加左定义模型
                     LeftModelCtrl leftmodelctrl = new LeftModelCtrl();

@@ -125,7 +125,6 @@ namespace System.Windows.Controls
         }
     }
 
-
     public class ListBox : Selector
     {
         readonly ScrollViewer _scroll;
@@ -136,7 +135,6 @@ namespace System.Windows.Controls
             AddLogical(_scroll);
         }
 
-        internal ScrollViewer ScrollHost => _scroll;
         internal override IEnumerable<DependencyObject> LogicalChildren => new DependencyObject[] { _scroll };
         protected override bool IsItemItsOwnContainerOverride(object item) => item is ListBoxItem;
         protected override DependencyObject GetContainerForItemOverride() => new ListBoxItem();

@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 namespace System.Windows.Controls.Primitives
 {
-
     public abstract class ButtonBase : ContentControl
     {
         public event RoutedEventHandler Click;
