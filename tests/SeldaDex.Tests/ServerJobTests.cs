@@ -20,6 +20,7 @@ namespace SeldaDex.Tests
             Assert.True(reg.Success, phone.ServerLog.ToString());
             string uid = reg.Groups[1].Value;
             Assert.Contains(">" + uid + "<", phone.IsolatedFile("DiversUID"));
+            Assert.Contains(">D-0001<", phone.IsolatedFile("DeviceDid"));
 
             phone.Run("cancel");
             Assert.Contains("cms login uid=" + uid + " -> {\"uid\":\"" + uid + "\"}", phone.ServerLog.ToString());

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace SeldaDex.Tests
@@ -16,6 +17,9 @@ namespace SeldaDex.Tests
                 Assert.Contains(name, output);
             Assert.Contains("[navigate] /ViewPages/IntroducePage.xaml", output);
             Assert.True(output.LastIndexOf("MainPage") > output.IndexOf("IntroducePage"), output);
+            Assert.Matches("#VirtualItemContainer items=[1-9]", output);
+            // Back returns to the same MainPage: its feed is not asked for again.
+            Assert.Single(Regex.Matches(phone.ServerLog.ToString(), "weibo/channel"));
             Assert.Contains("true", phone.IsolatedFile("FirstStart"));
         }
     }
