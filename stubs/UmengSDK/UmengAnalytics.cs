@@ -50,6 +50,9 @@ namespace UmengSDK
                 int status = 0;
                 try
                 {
+                    // With no network the phone reaches no server.
+                    if (Microsoft.Phone.Net.NetworkInformation.NetworkInterface.NetworkInterfaceType == Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType.None)
+                        throw new HttpRequestException("no network");
                     using (var http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
                     using (var doc = JsonDocument.Parse(await http.GetStringAsync(url)))
                     {
