@@ -7,6 +7,9 @@ server=stubs/Server/bin/Debug/net10.0/SeldaDex.Server.dll
 phone=stubs/PhoneHost/bin/Debug/net10.0/PhoneHost.dll
 port=8642
 log="${SERVER_LOG:-${TMPDIR:-/tmp}/standin-server.log}"
+# What the server was given (uids, device ids, tokens, posts) stays beside the phone's data for the next start.
+data="${PHONE_DATA:-phone-data}"
+state="${data%/}.server-state.json"
 
 # Build when an output is missing or a source is newer than it.
 if [ ! -f "$server" ] || [ ! -f "$phone" ] || [ -n "$(find 001_SeldaDex0 002_QCSinaHelper stubs -newer "$phone" -type f \
@@ -14,7 +17,7 @@ if [ ! -f "$server" ] || [ ! -f "$phone" ] || [ -n "$(find 001_SeldaDex0 002_QCS
   dotnet build SeldaDex.sln -v q >&2 || exit 1
 fi
 
-dotnet "$server" --urls "http://127.0.0.1:$port" </dev/null >"$log" 2>&1 &
+dotnet "$server" --urls "http://127.0.0.1:$port" --state "$state" </dev/null >"$log" 2>&1 &
 server_pid=$!
 trap 'kill "$server_pid" 2>/dev/null; wait "$server_pid" 2>/dev/null' EXIT
 trap 'exit 130' INT TERM

@@ -43,6 +43,7 @@ namespace PhoneHost
             _ended = false;
             Action<Exception> ended = Exit;
             UIThread.Terminated += ended;
+            Popup.Opened += Opened;
             try
             {
                 UIThread.Start();
@@ -75,6 +76,7 @@ namespace PhoneHost
             finally
             {
                 UIThread.Terminated -= ended;
+                Popup.Opened -= Opened;
                 UIThread.Stop();
             }
         }
@@ -95,6 +97,14 @@ namespace PhoneHost
             _ended = true;
             Out.WriteLine(ex == null ? "[exit]" : "[exit] " + ex.GetType().Name + ": " + ex.Message);
         }
+
+        // A popup is printed with the texts it shows once the work that opened it has set them.
+        static void Opened(Popup p) => Post(() =>
+        {
+            if (!p.IsOpen) return;
+            var texts = Tree(p, false).Select(e => e is TextBlock t ? t.Text : (e as TextBox)?.Text).Where(t => !string.IsNullOrEmpty(t));
+            Out.WriteLine("[popup] " + string.Join(" | ", texts).Replace("\n", "\\n"));
+        });
 
         static Uri StartPage()
         {
@@ -143,6 +153,29 @@ namespace PhoneHost
                     {
                         var e = p.Length > 2 && int.TryParse(p[2], out var n) ? OfType(frame, p[1], n) : Named(frame, Arg(p, 1));
                         Post(() => e.RaiseTap());
+                        break;
+                    }
+                case "drag":
+                case "flick":
+                case "doubletap":
+                case "pinch":
+                    {
+                        // The element as tap finds it: NAME, or TYPE N when the last argument is a number.
+                        var rest = string.Join(" ", p.Skip(1)).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        int need = p[0] == "doubletap" ? 0 : p[0] == "pinch" ? 1 : 2;
+                        if (rest.Length < need + 1) throw new InvalidOperationException(p[0] + ": missing argument");
+                        var target = rest.Length > need + 1 && int.TryParse(rest[1], out var k) ? OfType(frame, rest[0], k) : Named(frame, rest[0]);
+                        var v = rest.Skip(rest.Length - need).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        Post(() =>
+                        {
+                            switch (p[0])
+                            {
+                                case "drag": GestureListener.RaiseDrag(target, v[0], v[1]); break;
+                                case "flick": GestureListener.RaiseFlick(target, v[0], v[1]); break;
+                                case "doubletap": GestureListener.RaiseDoubleTap(target); break;
+                                default: GestureListener.RaisePinch(target, v[0]); break;
+                            }
+                        });
                         break;
                     }
                 case "text":

@@ -20,12 +20,13 @@ namespace StandIn.Server
         public static WebApplication Build(string url, string dataDir) => Build(url, dataDir, null);
 
         // Routes on the path only, so absolute-form (proxy) and origin-form requests are served alike.
-        public static WebApplication Build(string url, string dataDir, TextWriter log)
+        // With a state file, what the server was given is kept across starts.
+        public static WebApplication Build(string url, string dataDir, TextWriter log, string stateFile = null)
         {
             var builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
             builder.WebHost.UseKestrelCore().UseUrls(url);
             var app = builder.Build();
-            var site = new Site(dataDir) { Log = log };
+            var site = new Site(dataDir) { Log = log, StatePath = stateFile };
             app.Run(async c =>
             {
                 var r = await site.Handle(c.Request);
@@ -46,15 +47,16 @@ namespace StandIn.Server
         public static void Main(string[] args)
         {
             string url = Environment.GetEnvironmentVariable("ASPNETCORE_URLS") ?? "http://127.0.0.1:8642";
-            string data = Path.Combine(AppContext.BaseDirectory, "data");
+            string data = Path.Combine(AppContext.BaseDirectory, "data"), state = null;
             for (int i = 0; i + 1 < args.Length; i++)
                 switch (args[i])
                 {
                     case "--urls": url = args[++i]; break;
                     case "--port": url = "http://127.0.0.1:" + args[++i]; break;
                     case "--data": data = args[++i]; break;
+                    case "--state": state = args[++i]; break;
                 }
-            var app = Build(url, data, Console.Out);
+            var app = Build(url, data, Console.Out, state);
             Console.WriteLine("[server] listening on " + url);
             app.Run();
         }
@@ -201,11 +203,13 @@ namespace StandIn.Server
                         string uid = (++lastUid).ToString();
                         sessions[uid] = sid = Guid.NewGuid().ToString("N");
                         r = new JsonObject { ["uid"] = uid };
+                        Save();
                         break;
                     case "login":
                         if (!sessions.ContainsKey(S("uid") ?? "")) { r = new JsonObject { ["error"] = "unknown uid" }; break; }
                         sessions[S("uid")] = sid = Guid.NewGuid().ToString("N");
                         r = new JsonObject { ["uid"] = S("uid") };
+                        Save();
                         break;
                     case "getlist": r = CmsList(S("parentId") == category || S("cId") == category ? products : null, args); break;
                     case "getsubList": r = CmsList(chapters.GetValueOrDefault(S("pId") ?? ""), args); break;
@@ -233,7 +237,7 @@ namespace StandIn.Server
             if (string.IsNullOrEmpty(imei)) return Status("fail");
             lock (gate)
             {
-                if (!dids.TryGetValue(imei, out var did)) dids[imei] = did = "D-" + (dids.Count + 1).ToString("0000");
+                if (!dids.TryGetValue(imei, out var did)) { dids[imei] = did = "D-" + (dids.Count + 1).ToString("0000"); Save(); }
                 return Json(new JsonObject { ["status"] = "ok", ["data"] = did });
             }
         }

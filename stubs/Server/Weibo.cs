@@ -58,7 +58,7 @@ namespace StandIn.Server
                 lock (gate) who = users.FirstOrDefault(u => u.Login == P("username") && u.Password == P("password"));
                 if (who == null) return WErr(p, 21302, "username or password error!");
                 string token = "2.00" + Guid.NewGuid().ToString("N");
-                lock (gate) tokens[token] = who;
+                lock (gate) { tokens[token] = who; Save(); }
                 return Json(new JsonObject { ["access_token"] = token, ["expires_in"] = 157679999, ["remind_in"] = "157679999", ["uid"] = who.Uid });
             }
             string auth = q.Headers.Authorization.ToString(), tok = P("access_token");
@@ -103,6 +103,7 @@ namespace StandIn.Server
                             uploads[st.Pic = "/pic/" + st.Id + (png ? ".png" : ".jpg")] = (png ? "image/png" : "image/jpeg", bytes);
                         }
                         statuses.Add(st);
+                        Save();
                         return Json(StatusJson(st, root));
                     }
                 case "/2/friendships/create.json":
@@ -113,6 +114,7 @@ namespace StandIn.Server
                         if (who == null) return WErr(p, 20003, "User does not exists!");
                         if (who == me) return WErr(p, 20504, "You can not follow yourself!");
                         if (!me.Follows.Add(who.Uid)) return WErr(p, 20506, "Already followed!");
+                        Save();
                         return Json(UserJson(who));
                     }
             }

@@ -115,7 +115,7 @@ namespace Microsoft.Phone.Controls
         public static void SetGestureListener(DependencyObject obj, GestureListener value) => obj.SetValue(GestureListenerProperty, value);
     }
 
-    // Drags, flicks and pinches are not produced by the stand-in phone; the handlers stay wired.
+    // The host raises what a finger does on an element: on its listener and its ancestors' listeners, innermost first, until handled.
     public class GestureListener : DependencyObject
     {
         public event EventHandler<GestureEventArgs> GestureBegin;
@@ -128,6 +128,44 @@ namespace Microsoft.Phone.Controls
         public event EventHandler<PinchStartedGestureEventArgs> PinchStarted;
         public event EventHandler<PinchGestureEventArgs> PinchDelta;
         public event EventHandler<PinchGestureEventArgs> PinchCompleted;
+
+        static void Raise<T>(UIElement source, T e, Func<GestureListener, EventHandler<T>> pick) where T : GestureEventArgs
+        {
+            e.OriginalSource = source;
+            for (var el = source; el != null && !e.Handled; el = el.VisualParentElement)
+                if (el.GetValue(GestureService.GestureListenerProperty) is GestureListener l) pick(l)?.Invoke(el, e);
+        }
+
+        static void Touch(UIElement source, Action gesture)
+        {
+            for (var el = source; el != null; el = el.VisualParentElement) el.RaiseManipulationStarted(source);
+            Raise(source, new GestureEventArgs(), l => l.GestureBegin);
+            gesture();
+            Raise(source, new GestureEventArgs(), l => l.GestureCompleted);
+        }
+
+        // A drag by (dx, dy) in a few steps over half a second.
+        internal static void RaiseDrag(UIElement source, double dx, double dy) => Touch(source, () =>
+        {
+            const int steps = 4;
+            var dir = Math.Abs(dx) >= Math.Abs(dy) ? Orientation.Horizontal : Orientation.Vertical;
+            Raise(source, new DragStartedGestureEventArgs(), l => l.DragStarted);
+            for (int i = 0; i < steps; i++)
+                Raise(source, new DragDeltaGestureEventArgs { HorizontalChange = dx / steps, VerticalChange = dy / steps, Direction = dir }, l => l.DragDelta);
+            Raise(source, new DragCompletedGestureEventArgs { HorizontalChange = dx, HorizontalVelocity = dx * 2, Direction = dir }, l => l.DragCompleted);
+        });
+
+        internal static void RaiseFlick(UIElement source, double vx, double vy) =>
+            Touch(source, () => Raise(source, new FlickGestureEventArgs { HorizontalVelocity = vx, VerticalVelocity = vy, Direction = Math.Abs(vx) >= Math.Abs(vy) ? Orientation.Horizontal : Orientation.Vertical }, l => l.Flick));
+
+        internal static void RaiseDoubleTap(UIElement source) => Touch(source, () => Raise(source, new GestureEventArgs(), l => l.DoubleTap));
+
+        internal static void RaisePinch(UIElement source, double ratio) => Touch(source, () =>
+        {
+            Raise(source, new PinchStartedGestureEventArgs(), l => l.PinchStarted);
+            for (int i = 1; i <= 4; i++) Raise(source, new PinchGestureEventArgs { DistanceRatio = 1 + (ratio - 1) * i / 4 }, l => l.PinchDelta);
+            Raise(source, new PinchGestureEventArgs { DistanceRatio = ratio }, l => l.PinchCompleted);
+        });
     }
 
     public class GestureEventArgs : EventArgs
@@ -152,7 +190,12 @@ namespace Microsoft.Phone.Controls
         public System.Windows.Controls.Orientation Direction { get; internal set; }
     }
 
-    public class FlickGestureEventArgs : GestureEventArgs { }
+    public class FlickGestureEventArgs : GestureEventArgs
+    {
+        public double HorizontalVelocity { get; internal set; }
+        public double VerticalVelocity { get; internal set; }
+        public System.Windows.Controls.Orientation Direction { get; internal set; }
+    }
     public class PinchStartedGestureEventArgs : GestureEventArgs { }
     public class PinchGestureEventArgs : GestureEventArgs { public double DistanceRatio { get; internal set; } }
 }

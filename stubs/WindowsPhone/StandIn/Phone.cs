@@ -33,7 +33,12 @@ namespace Microsoft.Phone.StandIn
         // The text of the message box waiting for an answer, else null.
         public static string OpenMessageBox { get; private set; }
 
-        public static void Answer(bool ok) => _answers.Add(ok ? MessageBoxResult.OK : MessageBoxResult.Cancel);
+        // The box is closed at once, so that the host then waits for what the answer sets off.
+        public static void Answer(bool ok)
+        {
+            OpenMessageBox = null;
+            _answers.Add(ok ? MessageBoxResult.OK : MessageBoxResult.Cancel);
+        }
 
         internal static MessageBoxResult WaitAnswer(string text)
         {

@@ -48,7 +48,7 @@ namespace System.Windows
 
         internal void RaiseGotFocus() => GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         internal void RaiseLostFocus() => LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
-        internal void RaiseManipulationStarted() => ManipulationStarted?.Invoke(this, new ManipulationStartedEventArgs { OriginalSource = this });
+        internal void RaiseManipulationStarted(UIElement source) => ManipulationStarted?.Invoke(this, new ManipulationStartedEventArgs { OriginalSource = source });
     }
 
     public class FrameworkElement : UIElement

@@ -99,6 +99,8 @@ namespace System.Windows.Controls.Primitives
 
         // Popups open now, oldest first (the host shows them over the page).
         internal static List<Popup> OpenPopups = new List<Popup>();
+        // The host: a popup has opened.
+        internal static event Action<Popup> Opened;
 
         public UIElement Child { get => Get<UIElement>(ChildProperty); set => SetValue(ChildProperty, value); }
         public bool IsOpen { get => Get<bool>(IsOpenProperty); set => SetValue(IsOpenProperty, value); }
@@ -121,6 +123,7 @@ namespace System.Windows.Controls.Primitives
                 {
                     lock (OpenPopups) OpenPopups.Add(this);
                     if (!IsLoaded) RaiseLoaded(); else (Child as FrameworkElement)?.RaiseLoaded();
+                    Opened?.Invoke(this);
                 }
                 else
                 {
