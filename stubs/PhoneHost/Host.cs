@@ -60,11 +60,13 @@ namespace PhoneHost
                 {
                     line = line.Trim();
                     if (line.Length == 0 || line.StartsWith("#")) continue;
-                    var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    // A trailing & does not wait for what the command sets off (the next touch comes at once).
+                    bool wait = !line.EndsWith("&");
+                    var parts = line.TrimEnd('&').Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                     if (parts[0] == "quit") break;
                     try { Command(appType, parts); }
                     catch (Exception ex) { Out.WriteLine("[host] " + ex.Message); }
-                    Settle();
+                    if (wait) Settle();
                 }
                 if (!_ended)
                 {

@@ -183,9 +183,9 @@ namespace SeldaDex._0.EngineLib
                         {
                             webTask.ImageName = LocalFileMan.GetParseFileName(webTask.ThumbnailUrl);
                         }
-                        // A WBStatus is cached under its StatusId; other tasks use ImageName.
+                        // A WBStatus is cached under its StatusId plus ".jpg"; other tasks use ImageName.
                         if (LocalFileMan.IsImageCached(DecodeMode == TDecodeMode.EThumnailMode ? webTask.CachePath : webTask.OriginlCachePath,
-                            webTask is WBStatus ? (webTask as WBStatus).StatusId : webTask.ImageName))
+                            webTask is WBStatus ? (webTask as WBStatus).StatusId + ".jpg" : webTask.ImageName))
                         {
                             // In download-only mode a cache hit reports success at once and skips
                             // decoding.
@@ -194,7 +194,7 @@ namespace SeldaDex._0.EngineLib
                                 ImageDownloadHandle.Invoke(true); return;
                             }
                             var imagStreamCached = LocalFileMan.LoadCachedImage(webTask is WBStatus ?
-                                (webTask as WBStatus).StatusId : webTask.ImageName, DecodeMode == TDecodeMode.EThumnailMode
+                                (webTask as WBStatus).StatusId + ".jpg" : webTask.ImageName, DecodeMode == TDecodeMode.EThumnailMode
                                 ? webTask.CachePath : webTask.OriginlCachePath);
                             if (DecodeMode == TDecodeMode.EThumnailMode) DecodeTask.IsDecoded = true;
                             else DecodeTask.IsODecoded = true;

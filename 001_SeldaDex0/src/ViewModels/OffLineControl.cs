@@ -116,7 +116,7 @@ namespace SeldaDex._0.ViewModels
 
 
         /// <summary>
-        /// Only a status of "ok" proceeds; any other status returns without invoking the callback
+        /// Only a status of "ok" proceeds, and only while not cancelled; any other status returns without invoking the callback
         /// or resetting IsBusy. The raw JSON is saved before image downloads so the list is there
         /// for offline viewing.
         /// </summary>
@@ -124,7 +124,7 @@ namespace SeldaDex._0.ViewModels
         {
             try
             {
-                if ((jobject["status"] ).ToString() == "ok")
+                if ((jobject["status"] ).ToString() == "ok" && IsBusy)
                 {
                     //保存到文件
                     string saveJson = jobject.ToString();

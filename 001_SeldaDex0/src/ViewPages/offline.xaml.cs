@@ -20,6 +20,19 @@ namespace SeldaDex._0.ViewPages
             InitializeComponent();
             BackKeyPress += new EventHandler<System.ComponentModel.CancelEventArgs>(offline_BackKeyPress);
             offlineengine = new OffLineControl();
+            offlineengine.StatusMsg = txtCompletedMsg;
+            offlineNum.ItemsSource = new int[] { 10, 20, 50 };
+            offlineNum.SelectionChanged += new SelectionChangedEventHandler(offlineNum_SelectionChanged);
+        }
+        /// <summary>
+        /// 选择数量后开始下载
+        /// </summary>
+        void offlineNum_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DownloadTip = new CustomScreenLoadCtrl();
+            new PopupCotainer().Show(DownloadTip);
+            offlineengine.DownloadCompleted = DownloadCompleted;
+            offlineengine.Start((int)offlineNum.SelectedItem);
         }
         /// <summary>
         /// Clears the busy flag and closes the download tip; both the engine's result and a user
