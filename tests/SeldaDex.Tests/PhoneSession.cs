@@ -19,9 +19,10 @@ namespace SeldaDex.Tests
         public readonly string Url;
         readonly WebApplication server;
 
-        public PhoneSession()
+        // serverData: the server's data folder, by default the one built beside the tests.
+        public PhoneSession(string serverData = null)
         {
-            server = StandInServer.Build("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data"), TextWriter.Synchronized(ServerLog));
+            server = StandInServer.Build("http://127.0.0.1:0", serverData ?? Path.Combine(AppContext.BaseDirectory, "data"), TextWriter.Synchronized(ServerLog));
             server.StartAsync().Wait();
             Url = server.Urls.First();
         }

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SeldaDex.Tests
+{
+    public class ContentJobTests
+    {
+        // The text of `show` between two names, and the decoded pictures in it.
+        static string Part(string s, string from, string to) { int i = s.IndexOf(from); Assert.True(i >= 0, s); return s.Substring(i, s.IndexOf(to, i) - i); }
+        static int Pictures(string s) => Regex.Matches(s, "image WriteableBitmap").Count;
+
+        [Fact]
+        public void Feed_fills_with_the_servers_pictures_scroll_adds_the_next_page_then_says_all_loaded()
+        {
+            using var phone = new PhoneSession();
+            string output = phone.Run("cancel", "show", "scroll wbModelView", "show", "scroll wbModelView", "scroll wbModelView");
+            string[] shows = output.Split("page /ModuleViewPage.xaml");
+            // 24 posts, 20 a page, the gif one left out.
+            Assert.Equal(19, Pictures(Part(shows[1], "#wbModelView", "#cartoonModuleView")));
+            Assert.Equal(23, Pictures(Part(shows[2], "#wbModelView", "#cartoonModuleView")));
+            Assert.Contains("feed/t/3600000000000001.jpg -> 200", phone.ServerLog.ToString());
+            Assert.Single(Regex.Matches(output, "\\[popup\\] 已经全部加载完毕"));
+            Assert.True(output.IndexOf("[popup]") > output.LastIndexOf("#wbModelView"), output);
+        }
+
+        [Fact]
+        public void Switch_off_takes_the_feed_from_the_builtin_accounts_capture_and_the_catalogue_from_CartoonFilter()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "seldadex-data-" + Guid.NewGuid().ToString("N")), src = Path.Combine(AppContext.BaseDirectory, "data");
+            foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(src, data)));
+                File.Copy(f, f.Replace(src, data));
+            }
+            File.WriteAllText(Path.Combine(data, "switch.json"), "{\"1.0\": \"off\"}");
+            try
+            {
+                using var phone = new PhoneSession(data);
+                string output = phone.Run("cancel", "select panoramaCtrl 1", "show"), log = phone.ServerLog.ToString();
+                Assert.Contains("POST api.weibo.com/oauth2/access_token -> 200", log);
+                Assert.Contains("feed/m/3600000000000340.jpg -> 200", log);
+                Assert.DoesNotContain("weibo/channel", log);
+                Assert.Equal(18, Pictures(Part(output, "#wbModelView", "#cartoonModuleView")));
+                // CartoonFilter.json has two of the server's three cartoons.
+                Assert.Equal(2, Pictures(Part(output, "#cartoonModuleView", "#TopicView")));
+            }
+            finally { Directory.Delete(data, true); }
+        }
+
+        [Fact]
+        public void Cartoons_list_chapters_or_pages_pin_to_a_tile_that_reopens_them_and_a_page_opens_the_zoom_page()
+        {
+            using var phone = new PhoneSession();
+            string output = phone.Run("cancel", "select panoramaCtrl 1", "show", "tap Item0", "show", "tap CustomChapterCtrl 0", "show",
+                "back", "back", "tap Item1", "appbar 0", "tiles", "tile 1", "show", "tap CustomGridItem 1");
+            string[] shows = output.Split("\npage ");
+            Assert.Equal(3, Pictures(Part(shows[1], "#cartoonModuleView", "#TopicView")));
+            Assert.StartsWith("/ViewPages/CMSModule/CmsDisplayPage.xaml?id=p001\n", shows[2]);
+            Assert.Matches("CustomChapterCtrl(.|\\n)*\"Chapter 1\"(.|\\n)*CustomChapterCtrl(.|\\n)*\"Chapter 2\"", shows[2]);
+            Assert.StartsWith("/ViewPages/CMSModule/CmsDisplayPage.xaml?id=c001&type=CmsMultProduct", shows[3]);
+            Assert.Equal(3, Pictures(shows[3]));
+            Assert.Contains("[tile] 1 /ViewPages/CMSModule/CmsDisplayPage.xaml?id=p002&tile=true \"Dog Tales\"", shows[3]);
+            Assert.StartsWith("/ViewPages/CMSModule/CmsDisplayPage.xaml?id=p002&tile=true\n", shows[4]);
+            Assert.Contains("#txtTitle \"Dog Tales\"", shows[4]);
+            Assert.Equal(21, Pictures(shows[4]));
+            Assert.Contains("[navigate] /ViewPages/CMSModule/CmsZoomPage.xaml?form=cms", shows[4]);
+        }
+
+        [Fact]
+        public void Topics_list_the_servers_topics_and_a_tap_opens_that_accounts_pictures()
+        {
+            using var phone = new PhoneSession();
+            string output = phone.Run("cancel", "select panoramaCtrl 2", "show", "tap CustomTopicCtrl 1", "show");
+            string topics = Part(output, "#TopicView", "PivotItem");
+            Assert.Contains("#txtTitle \"Cats\"", topics);
+            Assert.Contains("#txtTitle \"Dogs\"", topics);
+            string page = output.Substring(output.IndexOf("page /ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=Dogs"));
+            Assert.Contains("#txtTitle \"Dogs\"", page);
+            Assert.Equal(4, Pictures(page));
+            Assert.Contains("feed/m/3600000000000540.jpg -> 200", phone.ServerLog.ToString());
+        }
+
+        [Fact]
+        public void Save_stores_the_shown_picture_once_and_a_second_save_says_it_is_saved()
+        {
+            using var phone = new PhoneSession();
+            string output = phone.Run("cancel", "tap CustomGridItem 0", "appbar 1", "pictures", "appbar 1", "pictures");
+            string[] saves = output.Split("[picture] ");
+            Assert.Equal(3, saves.Length);
+            Assert.StartsWith("3600000000000024.jpg 1200 bytes", saves[1]);
+            Assert.DoesNotContain("[popup]", saves[0]);
+            Assert.Contains("[popup] 图片已保存到手机相簿", saves[1]);
+        }
+    }
+}
