@@ -371,6 +371,7 @@ namespace PhoneHost
             {
                 TextBlock t => t.Text,
                 TextBox t => t.Text,
+                RichTextBox r => string.Concat(r.Blocks.OfType<System.Windows.Documents.Paragraph>().SelectMany(b => b.Inlines.OfType<System.Windows.Documents.Run>()).Select(x => x.Text)),
                 PivotItem pi => pi.Header?.ToString(),
                 ContentControl cc when cc.Content is string s => s,
                 _ => null

@@ -87,7 +87,7 @@ namespace SeldaDex._0.CustomCtrl
             // 初始化Image
             var imageView = new Image();
             var metmap = new BitmapImage();
-            metmap.UriSource = new Uri(model.ImageURL, UriKind.Absolute);
+            metmap.UriSource = new Uri(model.ImageURL, UriKind.RelativeOrAbsolute);
             imageView.Source = metmap;
             imageView.ImageOpened += image_ImageOpened;
             imageView.Stretch = Stretch.UniformToFill;
