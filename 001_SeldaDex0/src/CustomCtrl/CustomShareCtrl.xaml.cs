@@ -138,7 +138,7 @@ namespace SeldaDex._0.CustomCtrl
                     break;
                 case SdkErrCode.SERVER_ERR://返回错误提示
                     //如果请查code在AppString.KWBLoginTimeOutCode中有则弹出登录框  重写微博登录
-                    if (AppString.KWBLoginTimeOutCode.IndexOf(response.specificCode) > 0)
+                    if (("," + AppString.KWBLoginTimeOutCode).IndexOf(response.specificCode) > 0)
                     {
                         MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
                         if (result == MessageBoxResult.OK)

@@ -62,7 +62,7 @@ namespace SeldaDex._0.ViewPages
                     return;
                 default:
                     // 如果token过期
-                    if (AppString.KWBLoginTimeOutCode.IndexOf(response.specificCode) > 0)
+                    if (("," + AppString.KWBLoginTimeOutCode).IndexOf(response.specificCode) > 0)
                     {
                         MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
                         if (result == MessageBoxResult.OK)
