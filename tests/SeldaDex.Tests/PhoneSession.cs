@@ -19,9 +19,9 @@ namespace SeldaDex.Tests
         public readonly string Url;
         readonly WebApplication server;
 
-        public PhoneSession()
+        public PhoneSession(string dataDir = null)
         {
-            server = StandInServer.Build("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "data"), TextWriter.Synchronized(ServerLog));
+            server = StandInServer.Build("http://127.0.0.1:0", dataDir ?? Path.Combine(AppContext.BaseDirectory, "data"), TextWriter.Synchronized(ServerLog));
             server.StartAsync().Wait();
             Url = server.Urls.First();
         }
