@@ -17,6 +17,7 @@ namespace SeldaDex.Tests
             using var phone = new PhoneSession();
             string output = phone.Run("cancel", "show", "scroll wbModelView", "show", "scroll wbModelView", "scroll wbModelView");
             string[] shows = output.Split("page /ModuleViewPage.xaml");
+            Assert.True(shows.Length > 2, output);
             // 24 posts, 20 a page, the gif one left out.
             Assert.Equal(19, Pictures(Part(shows[1], "#wbModelView", "#cartoonModuleView")));
             Assert.Equal(23, Pictures(Part(shows[2], "#wbModelView", "#cartoonModuleView")));

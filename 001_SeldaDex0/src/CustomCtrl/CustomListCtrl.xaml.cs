@@ -96,7 +96,7 @@ namespace SeldaDex._0.CustomCtrl {
                         {
                             IsShowTip = false;
                         };
-                        ItemContainer.Items.Add(adCtrl);//绑定
+                        ItemContainer.Items.Insert(0, adCtrl);//绑定，首条
                         TipCtrl.Visibility = Visibility.Collapsed;
                         adCtrl.LoadAD();
                     });//绑定、加入数据
