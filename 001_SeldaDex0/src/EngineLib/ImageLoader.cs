@@ -96,13 +96,13 @@ namespace SeldaDex._0.EngineLib
             {
                 if (_imageDecodeList.Count > 0)
                 {
-                    // Assumes the finished entry is the head of the list.
+                    // The finished entry is the head of the list: only the head runs.
                     _imageDecodeList.RemoveAt(0);
-                    RunLoaderAsync();
+                    DownLoadAsync();
                     if (DownloadProgressChanged != null)
                         DownloadProgressChanged((_imageDecodeList.Count) / 2);
                 }
-                else
+                if (_imageDecodeList.Count == 0)
                 {
                     if (DownloadCompleted != null)
                     {
