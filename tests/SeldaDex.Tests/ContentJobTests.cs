@@ -65,7 +65,7 @@ namespace SeldaDex.Tests
             Assert.Contains("[tile] 1 /ViewPages/CMSModule/CmsDisplayPage.xaml?id=p002&tile=true \"Dog Tales\"", shows[3]);
             Assert.StartsWith("/ViewPages/CMSModule/CmsDisplayPage.xaml?id=p002&tile=true\n", shows[4]);
             Assert.Contains("#txtTitle \"Dog Tales\"", shows[4]);
-            Assert.Equal(21, Pictures(shows[4]));
+            Assert.Equal(21, Regex.Matches(shows[4], "CustomGridItem").Count);
             Assert.Contains("[navigate] /ViewPages/CMSModule/CmsZoomPage.xaml?form=cms", shows[4]);
         }
 
