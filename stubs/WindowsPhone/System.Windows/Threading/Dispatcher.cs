@@ -89,9 +89,6 @@ namespace System.Windows.Threading
             if (_d.CheckAccess()) cb(state); else Microsoft.Phone.StandIn.UIThread.Invoke(() => cb(state));
         }
         public override SynchronizationContext CreateCopy() => this;
-        // BackgroundWorker and other AsyncOperation users report their run: WaitIdle waits for them.
-        public override void OperationStarted() => _d.AddPending(1);
-        public override void OperationCompleted() => _d.AddPending(-1);
     }
 
     public class DispatcherTimer
