@@ -11,23 +11,31 @@ namespace SeldaDex.Tests
         public void Back_during_an_offline_download_stops_it_and_stores_nothing()
         {
             using var phone = new PhoneSession();
-            string output = phone.Run("cancel", "tap OffLine", "select offlineNum 1 &", "back", "ok", "show");
+            string output = phone.Run("cancel", "tap OffLine", "appbar 0 &", "back", "ok", "show");
 
             Assert.Contains("[messagebox] 提示: 正在下载，是否退出?", output);
             Assert.Contains("#txtCompletedMsg \"下载失败\"", output);
             Assert.False(File.Exists(Path.Combine(phone.Data, "isolated", "offline.json")));
-            Assert.False(Directory.Exists(Path.Combine(phone.Data, "isolated", "WBCache", "Origin")));
+            Assert.False(Directory.Exists(Path.Combine(phone.Data, "isolated", "WBCache", "Origin")));        }
+
+        [Fact]
+        public void The_download_button_starts_a_new_download_once_the_last_one_ended()
+        {
+            using var phone = new PhoneSession();
+            phone.Run("cancel", "tap OffLine", "appbar 0", "select offlineNum 1", "appbar 0");
+
+            Assert.Equal(20, JObject.Parse(System.Xml.Linq.XElement.Parse(phone.IsolatedFile("offline.json")).Value)["data"].Count());
         }
 
         [Fact]
         public void An_offline_download_stores_the_list_and_both_pictures_of_each_item_and_the_feed_reads_them_without_network()
         {
             using var phone = new PhoneSession();
-            string output = phone.Run("cancel", "tap OffLine", "select offlineNum 1", "show", "network none");
+            string output = phone.Run("cancel", "tap OffLine", "appbar 0", "show", "network none");
 
             Assert.Contains("#txtCompletedMsg \"下载成功\"", output);
             var ids = JObject.Parse(System.Xml.Linq.XElement.Parse(phone.IsolatedFile("offline.json")).Value)["data"].Select(i => (string)i["weibo_id"]).ToArray();
-            Assert.Equal(20, ids.Length);
+            Assert.Equal(10, ids.Length);
             string cache = Path.Combine(phone.Data, "isolated", "WBCache");
             foreach (var id in ids)
             {
@@ -38,7 +46,7 @@ namespace SeldaDex.Tests
             phone.ServerLog.GetStringBuilder().Clear();
             output = phone.Run("show");
             Assert.Contains("[popup] 离线阅读模式启动", output);
-            Assert.Contains("#VirtualItemContainer items=7", output);
+            Assert.Contains("#VirtualItemContainer items=3", output);
             Assert.Contains("Image #ImageEntry image WriteableBitmap 140x196", output);
             Assert.DoesNotContain("/feed/", phone.ServerLog.ToString());
         }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 using SeldaDex._0.ViewModels;
 using SeldaDex._0.Resources.Strings;
 using SeldaDex._0.EngineLib;
@@ -22,13 +23,25 @@ namespace SeldaDex._0.ViewPages
             offlineengine = new OffLineControl();
             offlineengine.StatusMsg = txtCompletedMsg;
             offlineNum.ItemsSource = new int[] { 10, 20, 50 };
-            offlineNum.SelectionChanged += new SelectionChangedEventHandler(offlineNum_SelectionChanged);
+            ApplicationBar = new ApplicationBar();
+            ApplicationBar.Buttons.Add(SaveButton());
         }
         /// <summary>
-        /// 选择数量后开始下载
+        /// 下载按钮
         /// </summary>
-        void offlineNum_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private ApplicationBarIconButton SaveButton()
         {
+            var AppBtnSave = new ApplicationBarIconButton(new Uri("/Resources/Images/save.png", UriKind.Relative));
+            AppBtnSave.Text = StringResources.STRING_BUTTON_SAVE;
+            AppBtnSave.Click += new EventHandler(btnsave_Click);
+            return AppBtnSave;
+        }
+        /// <summary>
+        /// 按选择的数量开始下载；下载结束前不再响应点击
+        /// </summary>
+        void btnsave_Click(object sender, EventArgs e)
+        {
+            (sender as ApplicationBarIconButton).Click -= new EventHandler(btnsave_Click);
             DownloadTip = new CustomScreenLoadCtrl();
             new PopupCotainer().Show(DownloadTip);
             offlineengine.DownloadCompleted = DownloadCompleted;
@@ -43,6 +56,7 @@ namespace SeldaDex._0.ViewPages
             offlineengine.IsBusy = false;
             PopManage.PopClose(DownloadTip);
             txtCompletedMsg.Text = Status ? "下载成功" : "下载失败";
+            (ApplicationBar.Buttons[0] as ApplicationBarIconButton).Click += new EventHandler(btnsave_Click);
         }
         /// <summary>
         /// While a download runs, Back is held until the user agrees to cancel; even after
