@@ -64,9 +64,9 @@ namespace QCSinaHelper
                 // The picture upload is sent as a multipart form, so the text goes in as a form
                 // field rather than a parameter.
                 rest.AddField("status", status);
-                // The content type is image/jpeg only for a path ending in lowercase ".jpg"; every
-                // other path, including ".JPG" or ".jpeg", is sent as image/png.
-                rest.AddFile("pic", Path.GetFileName(pic), pic, pic.EndsWith(".jpg") ? "image/jpeg" : "image/png");
+                // The content type is image/jpeg for a path ending in ".jpg" or ".jpeg" in any case;
+                // every other path is sent as image/png.
+                rest.AddFile("pic", Path.GetFileName(pic), pic, pic.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || pic.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase) ? "image/jpeg" : "image/png");
                 DoHttpRequest(rest);
             }
             catch (Exception)
@@ -81,8 +81,8 @@ namespace QCSinaHelper
         public void Home_Line(int count, int page, int feature)
         {
             SdkNetEngine engine = new SdkNetEngine();
-            // The timeline request sets IsBusy before sending, unlike the REST requests, and its
-            // answer bypasses the cancel flag.
+            // The timeline request sets IsBusy before sending, unlike the REST requests; its answer
+            // honours and resets the cancel flag as theirs do.
             IsBusy = true;
             cmdNormalMessages cmn = new cmdNormalMessages();
             cmn.acessToken = Access_Token;
@@ -101,11 +101,12 @@ namespace QCSinaHelper
         {
             // Every timeline answer is raised through the same RequestComplete event as post and
             // follow answers, so a handler cannot tell them apart by event alone.
-            if (RequestComplete != null)
+            if (RequestComplete != null && _cancelasync)
             {
                 RequestComplete(response);
             }
             IsBusy = false;
+            _cancelasync = true;
         }
 
         /// <summary>
@@ -117,8 +118,8 @@ namespace QCSinaHelper
         /// </summary>
         public void CancelAsync() 
         {
-            // Only one flag is kept for this instance, so a cancel affects whichever REST answer
-            // arrives next; the home timeline callback never reads it.
+            // Only one flag is kept for this instance, so a cancel affects whichever answer, REST
+            // or home timeline, arrives next.
             _cancelasync = false;
         }
 

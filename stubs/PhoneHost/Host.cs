@@ -383,6 +383,7 @@ namespace PhoneHost
             if (e is Selector sel) line += " selected=" + sel.SelectedIndex;
             if (e is ToggleButton tb) line += " checked=" + tb.IsChecked;
             if (e is Control c && !c.IsEnabled) line += " disabled";
+            if (e is UIElement ue && ue.Opacity == 0) line += " transparent";
             var hidden = Hidden(e);
             if (hidden != null) line += " " + hidden;
             Out.WriteLine(line);

@@ -147,7 +147,7 @@ namespace StandIn.Server
             var a = q.Query;
             switch (p)
             {
-                case "/core/entry": return CmsEntry(q.QueryString.Value);
+                case "/core/entry": return CmsEntry(a["data"], a["verify"]);
                 case "/cms/user/get_did": return Did(a["imei"]);
                 case "/garravik/weibo/channel":
                     if (!channels.TryGetValue(a["account_name"].ToString(), out var ch)) return Status("fail");
@@ -178,13 +178,9 @@ namespace StandIn.Server
             return new Reply(200, "image/jpeg", File.ReadAllBytes(Path.Combine(dir, "img", f)));
         }
 
-        // E1: GET /core/entry?data=<base64 JSON, raw, not URL-escaped>&verify=<MD5 upper of data+key>.
-        Reply CmsEntry(string raw)
+        // E1: GET /core/entry?data=<base64 JSON>&verify=<MD5 upper of data+key>, the query decoded as a form ('+' is a space).
+        Reply CmsEntry(string data, string verify)
         {
-            string data = null, verify = null;
-            foreach (var kv in (raw ?? "").TrimStart('?').Split('&'))
-                if (kv.StartsWith("data=")) data = Uri.UnescapeDataString(kv.Substring(5));
-                else if (kv.StartsWith("verify=")) verify = kv.Substring(7);
             if (data == null || !string.Equals(verify, Md5(data + verifyKey), StringComparison.OrdinalIgnoreCase))
                 return Json(new JsonObject { ["error"] = "bad data or verify" }, 403);
             JsonNode env;

@@ -51,8 +51,10 @@ namespace SeldaDex.Tests
 
             string info = Path.Combine(phone.Data, "isolated", "WbUserInfo");
             File.WriteAllText(info, File.ReadAllText(info).Replace(Token(phone), "2.00unknown"));
-            output = phone.Run(new[] { "cancel" }.Concat(share).Append("ok").ToArray());
-            InOrder(output, "[messagebox] 登录微博有好礼途径哦！: 登录时间过长！", "[navigate] /WeiboSdk;component/PageViews/AuthenticationView.xaml");
+            // Cancel on the prompt gives the panel back; after a new sign-in the share goes out with the new token.
+            output = phone.Run(new[] { "cancel" }.Concat(share).Concat(new[] { "cancel", "show", "appbar 0", "ok" }).Concat(SignIn.Skip(1)).Append("appbar 0").ToArray());
+            InOrder(output, "[messagebox] 登录微博有好礼途径哦！: 登录时间过长！", "appbar 0 \"搜索\" icon /Resources/Images/check_menubar.png\n",
+                "登录时间过长！", "[navigate] /WeiboSdk;component/PageViews/AuthenticationView.xaml", "[popup] 登录成功", "[popup] 转发发送");
         }
 
         [Fact]
@@ -82,21 +84,10 @@ namespace SeldaDex.Tests
             using (var phone = new PhoneSession())
                 InOrder(phone.Run("ok"), "发现新版本【1.1.0.0】", "[task] MarketplaceDetailTask 33333333-3333-3333-3333-333333333333");
 
-            string data = Path.Combine(Path.GetTempPath(), "seldadex-data-" + Guid.NewGuid().ToString("N")), from = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(from, data)));
-                File.Copy(f, f.Replace(from, data));
-            }
-            File.WriteAllText(Path.Combine(data, "update.json"), File.ReadAllText(Path.Combine(from, "update.json")).Replace("1.1.0.0", "1.0.0.0"));
-            try
-            {
-                using var same = new PhoneSession(data);
-                string output = same.Run("show");
-                Assert.Contains("MainPage", output);
-                Assert.DoesNotContain("[messagebox]", output);
-            }
-            finally { Directory.Delete(data, true); }
+            using var same = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "update.json"), File.ReadAllText(Path.Combine(data, "update.json")).Replace("1.1.0.0", "1.0.0.0")));
+            string output = same.Run("show");
+            Assert.Contains("MainPage", output);
+            Assert.DoesNotContain("[messagebox]", output);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -21,6 +22,12 @@ namespace SeldaDex.Tests
             Assert.Contains("[navigate] /ViewPages/CMSModule/CmsDisplayPage.xaml?id=p001&type=ECms&f=a", output);
             Assert.Contains("TextBlock \"Chapter 1\"", output);
             Assert.Contains("[task] MarketplaceDetailTask 33333333-3333-3333-3333-333333333333", output);
+
+            // A list without ads shows the banner's load error, and the feed goes on.
+            using var none = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "ads.json"), "[]"));
+            output = none.Run("cancel", "show");
+            Assert.Contains("\"围观广告加载失败\"", output);
+            Assert.Matches("#wbModelView(.|\\n)*CustomGridItem", output);
         }
     }
 }

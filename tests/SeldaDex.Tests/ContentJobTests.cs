@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -29,25 +30,15 @@ namespace SeldaDex.Tests
         [Fact]
         public void Switch_off_takes_the_feed_from_the_builtin_accounts_capture_and_the_catalogue_from_CartoonFilter()
         {
-            string data = Path.Combine(Path.GetTempPath(), "seldadex-data-" + Guid.NewGuid().ToString("N")), src = Path.Combine(AppContext.BaseDirectory, "data");
-            foreach (var f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(src, data)));
-                File.Copy(f, f.Replace(src, data));
-            }
-            File.WriteAllText(Path.Combine(data, "switch.json"), "{\"1.0\": \"off\"}");
-            try
-            {
-                using var phone = new PhoneSession(data);
-                string output = phone.Run("cancel", "select panoramaCtrl 1", "show"), log = phone.ServerLog.ToString();
-                Assert.Contains("POST api.weibo.com/oauth2/access_token -> 200", log);
-                Assert.Contains("feed/m/3600000000000340.jpg -> 200", log);
-                Assert.DoesNotContain("weibo/channel", log);
-                Assert.Equal(18, Pictures(Part(output, "#wbModelView", "#cartoonModuleView")));
-                // CartoonFilter.json has two of the server's three cartoons.
-                Assert.Equal(2, Pictures(Part(output, "#cartoonModuleView", "#TopicView")));
-            }
-            finally { Directory.Delete(data, true); }
+            using var phone = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "switch.json"), "{\"1.0\": \"off\"}"));
+            string output = phone.Run("cancel", "select panoramaCtrl 1", "show"), log = phone.ServerLog.ToString();
+            Assert.Contains("POST api.weibo.com/oauth2/access_token -> 200", log);
+            Assert.Contains("feed/m/3600000000000340.jpg -> 200", log);
+            Assert.DoesNotContain("weibo/channel", log);
+            // A page of the capture holds as many as the feed asks for: all 20 of the built-in account's.
+            Assert.Equal(20, Pictures(Part(output, "#wbModelView", "#cartoonModuleView")));
+            // CartoonFilter.json has two of the server's three cartoons.
+            Assert.Equal(2, Pictures(Part(output, "#cartoonModuleView", "#TopicView")));
         }
 
         [Fact]
@@ -70,13 +61,30 @@ namespace SeldaDex.Tests
         }
 
         [Fact]
-        public void Topics_list_the_servers_topics_and_a_tap_opens_that_accounts_pictures()
+        public void Cartoons_beyond_one_template_go_into_right_and_left_templates_in_turn()
         {
-            using var phone = new PhoneSession();
-            string output = phone.Run("cancel", "select panoramaCtrl 2", "show", "tap CustomTopicCtrl 1", "show");
+            string more = string.Concat(Enumerable.Range(1, 10).Select(i => "{\"_id\": \"q" + i + "\", \"name\": \"Q" + i + "\", \"img\": \"1.jpg\", \"pages\": [\"1.jpg\"]},"));
+            using var phone = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "cms.json"), File.ReadAllText(Path.Combine(data, "cms.json")).Replace("\"products\": [", "\"products\": [" + more)));
+            string cartoons = Part(phone.Run("cancel", "select panoramaCtrl 1", "show"), "#cartoonModuleView", "#TopicView");
+            Assert.Equal(new[] { "RightModelCtrl", "LeftModelCtrl", "RightModelCtrl" }, Regex.Matches(cartoons, @"\w+ModelCtrl").Select(m => m.Value));
+            Assert.Equal(13, Pictures(cartoons));
+        }
+
+        [Fact]
+        public void Topics_list_the_servers_topics_page_by_page_and_a_tap_opens_that_accounts_pictures()
+        {
+            // 101 topics: a page of 100, then one more, then the end.
+            string more = string.Concat(Enumerable.Range(1, 99).Select(i => ",{\"title\": \"T" + i + "\", \"description\": \"d\", \"account_name\": \"t" + i + "\", \"screen_name\": \"T\", \"password\": \"p\", \"picurl\": \"http://img.picservice.example/img/2.jpg\"}"));
+            using var phone = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "topics.json"), File.ReadAllText(Path.Combine(data, "topics.json")).TrimEnd().TrimEnd(']') + more + "]"));
+            string output = phone.Run("cancel", "select panoramaCtrl 2", "scroll TopicView", "scroll TopicView", "scroll TopicView", "show", "tap CustomTopicCtrl 1", "show");
             string topics = Part(output, "#TopicView", "PivotItem");
             Assert.Contains("#txtTitle \"Cats\"", topics);
             Assert.Contains("#txtTitle \"Dogs\"", topics);
+            Assert.Equal(101, Regex.Matches(topics, "CustomTopicCtrl").Count);
+            Assert.Contains("#txtTitle \"T99\"", topics);
+            Assert.DoesNotContain("transparent", topics);
+            Assert.Single(Regex.Matches(output, "\\[popup\\] 已经全部加载完毕"));
+            Assert.Contains("#ProgressBar collapsed", Part(output, "page /ModuleViewPage.xaml", "[navigate]"));
             string page = output.Substring(output.IndexOf("page /ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=Dogs"));
             Assert.Contains("#txtTitle \"Dogs\"", page);
             Assert.Equal(4, Pictures(page));
@@ -93,6 +101,15 @@ namespace SeldaDex.Tests
             Assert.StartsWith("3600000000000024.jpg 1200 bytes", saves[1]);
             Assert.DoesNotContain("[popup]", saves[0]);
             Assert.Contains("[popup] 图片已保存到手机相簿", saves[1]);
+
+            // The share panel opened and closed while a save runs: one later tap saves once.
+            output = phone.Run("cancel", "tap CustomGridItem 0", "appbar 1 &", "appbar 0", "back", "appbar 1");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(2, Regex.Matches(output, "\\[popup\\] 图片已保存到手机相簿").Count);
+            // Back while a save runs leaves the page.
+            output = phone.Run("cancel", "tap CustomGridItem 1", "appbar 1 &", "back", "show");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("page /ModuleViewPage.xaml", output);
         }
     }
 }

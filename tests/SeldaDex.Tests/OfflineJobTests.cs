@@ -52,6 +52,16 @@ namespace SeldaDex.Tests
         }
 
         [Fact]
+        public void A_list_the_server_refuses_ends_the_offline_download_as_failed()
+        {
+            using var phone = new PhoneSession(data => File.WriteAllText(Path.Combine(data, "feed.json"), File.ReadAllText(Path.Combine(data, "feed.json")).Replace("\"official@mail.example\"", "\"other@mail.example\"")));
+            string output = phone.Run("cancel", "tap OffLine", "appbar 0", "show");
+
+            Assert.Contains("[popup] 下载过程中出现错误，请重试！", output);
+            Assert.Contains("#txtCompletedMsg \"下载失败\"", output);
+        }
+
+        [Fact]
         public void Clearing_the_cache_removes_the_cached_pictures()
         {
             using var phone = new PhoneSession();

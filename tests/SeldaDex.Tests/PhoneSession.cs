@@ -19,12 +19,30 @@ namespace SeldaDex.Tests
         public readonly string Url;
         readonly WebApplication server;
 
+        readonly string serverData, changedData;
+
         // serverData: the server's data folder, by default the one built beside the tests.
         public PhoneSession(string serverData = null)
         {
-            server = StandInServer.Build("http://127.0.0.1:0", serverData ?? Path.Combine(AppContext.BaseDirectory, "data"), TextWriter.Synchronized(ServerLog));
+            this.serverData = serverData ?? Path.Combine(AppContext.BaseDirectory, "data");
+            server = StandInServer.Build("http://127.0.0.1:0", this.serverData, TextWriter.Synchronized(ServerLog));
             server.StartAsync().Wait();
             Url = server.Urls.First();
+        }
+
+        // The server runs on a copy of the built data folder that change has edited; the copy goes with the session.
+        public PhoneSession(Action<string> change) : this(CopyData(change)) => changedData = serverData;
+
+        static string CopyData(Action<string> change)
+        {
+            string from = Path.Combine(AppContext.BaseDirectory, "data"), to = Path.Combine(Path.GetTempPath(), "seldadex-data-" + Guid.NewGuid().ToString("N"));
+            foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(f.Replace(from, to)));
+                File.Copy(f, f.Replace(from, to));
+            }
+            change(to);
+            return to;
         }
 
         // Runs the phone on these input lines (then quit) and returns what it printed.
@@ -54,6 +72,7 @@ namespace SeldaDex.Tests
         {
             server.StopAsync().Wait();
             try { Directory.Delete(Data, true); } catch (IOException) { }
+            if (changedData != null) Directory.Delete(changedData, true);
         }
     }
 }

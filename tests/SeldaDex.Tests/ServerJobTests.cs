@@ -57,6 +57,18 @@ namespace SeldaDex.Tests
             Assert.True(done.Wait(10000));
             Assert.Equal(SdkErrCode.SERVER_ERR, answer.errCode);
             Assert.Equal("21332", answer.specificCode);
+
+            // A cancelled home timeline is not delivered, and the next post is.
+            sina.Access_Token = auth.accesssToken;
+            answer = null;
+            sina.Home_Line(20, 1, 1);
+            sina.CancelAsync();
+            for (int i = 0; i < 100 && sina.IsBusy; i++) Thread.Sleep(100);
+            Assert.Null(answer);
+            done.Reset();
+            sina.Share("after a cancel");
+            Assert.True(done.Wait(10000));
+            Assert.Equal(SdkErrCode.SUCCESS, answer.errCode);
         }
     }
 }

@@ -328,7 +328,7 @@ namespace SeldaDex._0.CustomCtrl
                         marketTask.Show();
                         break;
                     case ADType.EWeibo:
-                        App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=" + model.Text + "&sn=" + model.Text + "&id=" + model.UserName + "&pwd=" + model.Password, UriKind.Relative));
+                        App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=" + Uri.EscapeDataString(model.Text) + "&sn=" + Uri.EscapeDataString(model.Text) + "&id=" + Uri.EscapeDataString(model.UserName) + "&pwd=" + Uri.EscapeDataString(model.Password), UriKind.Relative));
                         break;
                     default:
                         GoWallpaper(model);
@@ -344,7 +344,7 @@ namespace SeldaDex._0.CustomCtrl
 
         private   void GoSearch(string strType,string strText)
         {
-            string param = "?title=" + strText + "&type=" + strType + "&text=" + strText;
+            string param = "?title=" + Uri.EscapeDataString(strText) + "&type=" + strType + "&text=" + Uri.EscapeDataString(strText);
             App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml" + param, UriKind.Relative));
         }
 

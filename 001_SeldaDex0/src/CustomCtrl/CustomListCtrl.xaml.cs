@@ -148,7 +148,7 @@ namespace SeldaDex._0.CustomCtrl {
             }
             sb.Begin();
             // The flag makes both entrance animations run once; items added afterwards are placed
-            // at rest by AddWebRes and AddChapter.
+            // at rest by AddWebRes, AddChapter and AddTopicItem.
             IsStoryboard = true;
         }
 
@@ -226,6 +226,9 @@ namespace SeldaDex._0.CustomCtrl {
                 if (fr != null) {
                     VisualStateGroup vg = VisualTreeFinder.FindVisualState(fr, "ScrollStates");
                     if (vg != null) {
+                        // Detached first, as this runs on every layout pass until the scroll bar is found.
+                        vg.CurrentStateChanging -= ScrollBar_CurrentStateChanging;
+                        vg.CurrentStateChanged -= ScrollBar_CurrentStateChanged;
                         vg.CurrentStateChanging += ScrollBar_CurrentStateChanging;
                         vg.CurrentStateChanged += ScrollBar_CurrentStateChanged;
                     }
@@ -414,9 +417,12 @@ namespace SeldaDex._0.CustomCtrl {
                     tpCtrl.DataContext = item as SoftViewModel;
                     break;
             }
-            // Topic items always start offset and transparent, regardless of IsStoryboard.
-            tpCtrl.RenderTransform = new CompositeTransform { TranslateX = KRunDistance };
-            tpCtrl.Opacity = 0;
+            // Topic items start offset and transparent only until the entrance animation has run;
+            // later ones are placed at rest, as in AddWebRes and AddChapter.
+            if (IsStoryboard == false) {
+                tpCtrl.RenderTransform = new CompositeTransform { TranslateX = KRunDistance };
+                tpCtrl.Opacity = 0;
+            }
             ItemContainer.Items.Add(tpCtrl);
         }
 

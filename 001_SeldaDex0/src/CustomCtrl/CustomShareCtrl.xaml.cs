@@ -104,14 +104,14 @@ namespace SeldaDex._0.CustomCtrl
         {
             WBUserInfo info = null;
             IsolatedStorageSettings.ApplicationSettings.TryGetValue<WBUserInfo>(AppSetting.KWbUserInfo, out info);
-            // The client is built once and keeps the first access token it was given; later calls
-            // reuse that token and the single completion subscription.
+            // The client is built once with a single completion subscription; it is given the
+            // stored access token on every call, so a new sign-in is used at once.
             if (_Sina == null)
             {
                 _Sina = new SinaWeibo();
-                _Sina.Access_Token = info.access_Token;
                 _Sina.RequestComplete += new SinaWeibo.RequestCompleteEventHandler(_Sina_RequestComplete);
             }
+            _Sina.Access_Token = info.access_Token;
 
             string text = e.Argument.ToString();
             IWebResTask iTask = SharModel as IWebResTask;
@@ -124,8 +124,8 @@ namespace SeldaDex._0.CustomCtrl
         }
 
         /// <summary>
-        /// Every branch raises the completion event except a login-timeout code the user cancels,
-        /// where no event fires.
+        /// Every branch raises the completion event once, a login-timeout code after the user has
+        /// answered the prompt on the UI thread.
         /// </summary>
         void _Sina_RequestComplete(SdkResponse response)
         {
@@ -140,13 +140,16 @@ namespace SeldaDex._0.CustomCtrl
                     //如果请查code在AppString.KWBLoginTimeOutCode中有则弹出登录框  重写微博登录
                     if (("," + AppString.KWBLoginTimeOutCode).IndexOf(response.specificCode) > 0)
                     {
-                        MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
-                        if (result == MessageBoxResult.OK)
+                        Dispatcher.BeginInvoke(() =>
                         {
+                            MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
                             if (HttpCompleteEventHandler != null)
                                 HttpCompleteEventHandler(false);
-                            WBHelper.GoLoginPage();
-                        }
+                            if (result == MessageBoxResult.OK)
+                            {
+                                WBHelper.GoLoginPage();
+                            }
+                        });
                     }
                     else
                     {

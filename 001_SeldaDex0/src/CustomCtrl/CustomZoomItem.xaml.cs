@@ -570,8 +570,8 @@ namespace SeldaDex._0.CustomCtrl
                 case TScrollMode.EPreview: dStatisticsPreview++; destLeft = 0; break;
             }
 
-            //计算左右移动动作的时长，分为两种情况。1.平时的手势操作 2.连续操作
-            double TimeSpan = velocity == 0 ? KMoveTimeSpan : (Math.Abs(Canvas.GetLeft(CanvasImageView) - destLeft) / Math.Abs(velocity));
+            //计算左右移动动作的时长，分为两种情况。1.平时的手势操作 2.连续操作；慢速拖动不超过KMoveTimeSpan
+            double TimeSpan = velocity == 0 ? KMoveTimeSpan : Math.Min(KMoveTimeSpan, Math.Abs(Canvas.GetLeft(CanvasImageView) - destLeft) / Math.Abs(velocity));
             if (storyBoardOperator == null)
             {
                 storyBoardOperator = new Storyboard();

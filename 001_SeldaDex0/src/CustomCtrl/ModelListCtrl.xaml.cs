@@ -114,9 +114,9 @@ namespace SeldaDex._0.CustomCtrl
             }
             else if (model.ModelView.VisualItemNum >= ModelItemView.KTemplateElemNum)
             {
-                // A new left control is added when the full last one is left-styled, and a right
-                // control otherwise; the left control is always given last = false.
-                if (model.ModelView.ModelStyle == ModelItemView.TModelStyle.ELeftUpStyle)
+                // A new left control follows a full right-styled one, and a right control follows a
+                // left-styled one, so the two alternate; the left control is always given last = false.
+                if (model.ModelView.ModelStyle == ModelItemView.TModelStyle.ERightUpStyle)
                 {
                     //model布局添加左定义模型
                     LeftModelCtrl leftmodelctrl = new LeftModelCtrl();
@@ -241,10 +241,12 @@ namespace SeldaDex._0.CustomCtrl
                 if (element != null)
                 {
                     // The ScrollStates group is hooked on every pass until a vertical scroll bar
-                    // is found, so these handlers can be attached more than once.
+                    // is found, so the handlers are detached first and attached once.
                     VisualStateGroup visualstategroup = PublicInc.VisualTreeFinder.FindVisualState(element, "ScrollStates");
                     if (visualstategroup != null)
                     {
+                        visualstategroup.CurrentStateChanging -= new EventHandler<VisualStateChangedEventArgs>(ScrollBar_CurrentStateChanging);
+                        visualstategroup.CurrentStateChanged -= new EventHandler<VisualStateChangedEventArgs>(ScrollBar_CurrentStateChanged);
                         visualstategroup.CurrentStateChanging += new EventHandler<VisualStateChangedEventArgs>(ScrollBar_CurrentStateChanging);
                         visualstategroup.CurrentStateChanged += new EventHandler<VisualStateChangedEventArgs>(ScrollBar_CurrentStateChanged);
                     }

@@ -237,10 +237,10 @@ namespace SeldaDex._0.EngineLib
         /// <returns>任务在缓存列表中的下标</returns>
         private int FindKeyPos(CacheTaskEntry task)
         {
-            // An empty or one-item list returns Count; the caller then compares against the single
-            // item.
+            // An empty or one-item list returns 0; with one item the caller then compares against
+            // it and inserts before or after it.
             if (CacheModelList.Count < 2)
-                return CacheModelList.Count;
+                return 0;
             return HalfSearchByKey(CacheModelList, 0, CacheModelList.Count - 1, task);
         }
 

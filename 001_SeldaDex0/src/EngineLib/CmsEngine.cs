@@ -34,14 +34,13 @@ namespace SeldaDex._0.EngineLib
 
                 strUrl += "productid=" + CmsCommonParams.KProductId;
                 strUrl += "&channel=" + CmsCommonParams.KMainChannel;
-                strUrl += "&subchannel=" + CmsCommonParams.KMainChannel;
+                strUrl += "&subchannel=" + CmsCommonParams.KSubChannel;
                 strUrl += "&clientversion=" + AppString.KAppVersion;
                 // The signature is the MD5 of product id, app key, app secret, signature string
                 // and the same timestamp sent as requesttime, concatenated in that order.
                 strUrl += "&signature=" + MD5.GetMd5String(CmsCommonParams.KProductId + AppSetting.KSignatureAppKey + AppSetting.KSignatureAppSecret + AppSetting.KSignatureString + time);
                 strUrl += "&requesttime=" + time;
                 strUrl += "&appkey=" + AppSetting.KSignatureAppKey;
-                strUrl += "&appsecret=" + AppSetting.KSignatureAppSecret;
                 // Sends an upper-case MD5 of the driver id rather than the raw value.
                 strUrl += "&imei=" + MD5.GetMd5String(Helper.GetDriversID()).ToUpper();
                 // Spaces are removed from the device name before it goes into the query string.
@@ -63,8 +62,9 @@ namespace SeldaDex._0.EngineLib
             {
                 // Reading e.Result throws if the request failed; the catch below then drops the
                 // error and no id is stored.
-                StreamReader reader = new StreamReader(e.Result);
-                string strResult = reader.ReadToEnd();
+                string strResult;
+                using (StreamReader reader = new StreamReader(e.Result))
+                    strResult = reader.ReadToEnd();
 
                 JObject json = JObject.Parse(strResult);
 

@@ -12,9 +12,9 @@ using System.IO;
 namespace SeldaDex._0.EngineLib
 {
     /// <summary>
-    /// Wraps one shared WebClient. Only one request runs at a time, and a new call cancels any
-    /// request still in flight. Results are passed to HttpLoaderHandler subscribers together with
-    /// the API type that was sent.
+    /// Wraps one WebClient at a time. Only one request runs at a time, and a new call cancels any
+    /// request still in flight and sends on a fresh WebClient. Results are passed to
+    /// HttpLoaderHandler subscribers together with the API type that was sent.
     /// </summary>
     public class CmsResHelper
     {
@@ -421,11 +421,13 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         private void DoHttpSend(TCmsApiType apiType, ICollection<WebParameter> paramList)
         {
-            // Cancelling frees the single WebClient. OpenReadAsync would throw if it were called
-            // while another request is still busy.
+            // A cancelled WebClient stays busy until its cancelled completion is raised, and
+            // OpenReadAsync would throw on it, so the new request goes out on a new WebClient.
             if (httpRequest.IsBusy)
             {
                 httpRequest.CancelAsync();
+                httpRequest = new WebClient();
+                httpRequest.OpenReadCompleted += new OpenReadCompletedEventHandler(HttpRequest_OpenReadCompleted);
             }
             JObject reqParams = CreateDataParams(apiType, paramList);
             string dataStr = Convert.ToBase64String(Encoding.UTF8.GetBytes(reqParams.ToString()));
@@ -433,9 +435,9 @@ namespace SeldaDex._0.EngineLib
             // This is set after the cancel and before the new request starts. The cancelled
             // request's completion sees Cancelled and ignores this value.
             this.apiType = apiType;
-            // Base64 can contain '+', '/' and '=', which are concatenated into the query
-            // unescaped.
-            httpRequest.OpenReadAsync(new Uri("http://da.picture-cms.example/core/entry?data=" + dataStr + "&verify=" + verifyStr));
+            // Base64 can contain '+', '/' and '=', so it is escaped for the query; the server
+            // unescapes it before checking verify.
+            httpRequest.OpenReadAsync(new Uri("http://da.picture-cms.example/core/entry?data=" + Uri.EscapeDataString(dataStr) + "&verify=" + verifyStr));
         }
 
         /// <summary>

@@ -78,8 +78,9 @@ namespace SeldaDex._0.EngineLib
                     IsSuccess = false;
                     return;
                 }
-                var resstreamReader = new System.IO.StreamReader(e.Result);
-                string dataInfo = resstreamReader.ReadToEnd();
+                string dataInfo;
+                using (var resstreamReader = new System.IO.StreamReader(e.Result))
+                    dataInfo = resstreamReader.ReadToEnd();
                 switch (dataInfo)
                 {
                     case "on":     // 开启

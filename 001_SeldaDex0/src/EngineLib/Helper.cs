@@ -540,12 +540,14 @@ namespace SeldaDex._0.EngineLib
             {
                 return null;
             }
-            // Images reported taller than 10000 are replaced by the bundled default picture, but
-            // scaling below still uses the original image's proportions.
+            // Images reported taller than 10000 are replaced by the bundled default picture, and
+            // scaling below uses the default picture's proportions.
             if (IsCheck && _Size.Height > 10000)
             {
                 StreamResourceInfo info = Application.GetResourceStream(new Uri(AppString.KDefaultPic, UriKind.Relative));
+                imageStream.Dispose();
                 imageStream = info.Stream;
+                _Size = GetStreamSize(imageStream);
             }
             // Scales to the requested width first, then, if that leaves it shorter than the
             // requested height, scales up to fill the height. The output keeps the requested size,
@@ -712,17 +714,20 @@ namespace SeldaDex._0.EngineLib
             Stream Source = null;
             string imageName = "";
             SetImage(model, ref imageName, ref Source);
-            MediaLibrary ml = new MediaLibrary();
-            IEnumerable<Picture> pics = from c in ml.Pictures
-                                        where c.Name == imageName
-                                        select c;
-            // Duplicates are detected by name only, and reported by throwing.
-            if (pics.Count() > 0)
+            // The image stream is closed on every way out, the duplicate and an error included.
+            using (Source)
             {
-                throw new Exception(StringResources.STRING_ZOOMPAGE_SAVE_PHONE_MSG);
+                MediaLibrary ml = new MediaLibrary();
+                IEnumerable<Picture> pics = from c in ml.Pictures
+                                            where c.Name == imageName
+                                            select c;
+                // Duplicates are detected by name only, and reported by throwing.
+                if (pics.Count() > 0)
+                {
+                    throw new Exception(StringResources.STRING_ZOOMPAGE_SAVE_PHONE_MSG);
+                }
+                ml.SavePicture(imageName, Source);
             }
-            ml.SavePicture(imageName, Source);
-            Source.Close();
             return true;
         }
         /// <summary>

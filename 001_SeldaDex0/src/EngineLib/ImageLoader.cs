@@ -96,9 +96,10 @@ namespace SeldaDex._0.EngineLib
             {
                 if (_imageDecodeList.Count > 0)
                 {
-                    // The finished entry is the head of the list: only the head runs.
+                    // The finished entry is the head of the list: only the head runs. After a cancel
+                    // the next one is not started.
                     _imageDecodeList.RemoveAt(0);
-                    DownLoadAsync();
+                    if (!IsCancelled) DownLoadAsync();
                     if (DownloadProgressChanged != null)
                         DownloadProgressChanged((_imageDecodeList.Count) / 2);
                 }
@@ -214,12 +215,13 @@ namespace SeldaDex._0.EngineLib
                     bitmapImage.SetSource(aStream);
                     item.OrignBitmap = bitmapImage;
                 }
-                // The stream is disposed only after the bitmap has been created from it.
-                aStream.Dispose();
             }
             catch (Exception) { }
             finally
             {
+                // The stream is disposed only after the bitmap has been created from it, and also
+                // when the result is skipped or creating the bitmap throws.
+                if (aStream != null) aStream.Dispose();
                 // Every completion tops the running tasks back up to MaxTaskNum unless the loader
                 // was cancelled.
                 if (!IsCancelled) RunLoaderAsync(); 

@@ -70,21 +70,22 @@ namespace SeldaDex._0.EngineLib
                 ((DecodeTask.IsDecoded == true) && (DecodeMode == TDecodeMode.EThumnailMode)) ||
                 ((DecodeTask.IsODecoded == true) && (DecodeMode == TDecodeMode.EOrignMode))
                ) return;
+            // Cancels any pending work before starting again.
+            CancelTask();
             // The worker and WebClient are created lazily and reused by later StartTask calls on
-            // this entry.
-            if (_imageDecodeThread == null)
+            // this entry; one still busy with cancelled work cannot start again until that work
+            // ends, so it is replaced.
+            if (_imageDecodeThread == null || _imageDecodeThread.IsBusy)
             {
                 _imageDecodeThread = new BackgroundWorker();
                 _imageDecodeThread.WorkerSupportsCancellation = true;
                 _imageDecodeThread.DoWork += ImageThreadDoWork;
             }
-            if (_imageDownloadThread == null)
+            if (_imageDownloadThread == null || _imageDownloadThread.IsBusy)
             {
                 _imageDownloadThread = new WebClient();
                 _imageDownloadThread.OpenReadCompleted += Request_OpenReadCompleted;
             }
-            // Cancels any pending work before starting again.
-            CancelTask();
             _imageDecodeThread.RunWorkerAsync();
         }
         /// <summary>

@@ -55,8 +55,10 @@ namespace SeldaDex._0.EngineLib
                     HttpLoaderComplete(sender, null);
                     return;
                 }
-                StreamReader sr = new StreamReader(e.Result);
-                HttpLoaderComplete(sender, sr.ReadToEnd());
+                string strJson;
+                using (StreamReader sr = new StreamReader(e.Result))
+                    strJson = sr.ReadToEnd();
+                HttpLoaderComplete(sender, strJson);
             }
 
         }

@@ -153,7 +153,6 @@ namespace SeldaDex._0.EngineLib
                       MD5.GetMd5String(CmsCommonParams.KProductId + AppSetting.KSignatureAppKey + AppSetting.KSignatureAppSecret + AppSetting.KSignatureString+ Timestamp);
             strUrl += "&requesttime=" + Timestamp;
             strUrl += "&appkey=" + AppSetting.KSignatureAppKey;
-            strUrl += "&appsecret=" + AppSetting.KSignatureAppSecret;
             return strUrl;
         }
 
@@ -165,6 +164,7 @@ namespace SeldaDex._0.EngineLib
         protected string KTopicUrlParmerts(int page)
         {
             string strUrl = CMSHTTPFORM[15].HttpUrl + "?" + PublicParmerts();
+            strUrl += "&page=" + page;
             strUrl += "&type=cartoon";
             strUrl += "&count=100";
             return strUrl;
@@ -193,7 +193,7 @@ namespace SeldaDex._0.EngineLib
         protected string KCartoonSource(string account_name, string page, string count, string min_wbid)
         {
             string strUrl = CMSHTTPFORM[2].HttpUrl + "?" + PublicParmerts();
-            strUrl += "&account_name=" + account_name;
+            strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
             strUrl += "&min_wbid=" + min_wbid;
             strUrl += "&page=" + page;
             strUrl += "&count=" + count;
@@ -214,11 +214,11 @@ namespace SeldaDex._0.EngineLib
         protected string KCartoonSource(string account_name, string pwd, string page, string count, string min_wbid)
         {
             string strUrl = CMSHTTPFORM[13].HttpUrl + "?" + PublicParmerts();
-            strUrl += "&account_name=" + account_name;
-            strUrl += "&password=" + pwd;
+            strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
+            strUrl += "&password=" + System.Net.HttpUtility.UrlEncode(pwd);
             strUrl += "&min_wbid=" + min_wbid;
             strUrl += "&page=" + page;
-            strUrl += "&count=18";
+            strUrl += "&count=" + count;
             strUrl += "&vendor=sinawb";
             return strUrl;
         }

@@ -20,11 +20,13 @@ namespace SeldaDex._0.PublicInc
             BitmapImage image = null;
             try
             {
-                Stream ImageStream = LoadFirstImageStreamFromPath(cachePath);
-                image = new BitmapImage();
-                // A null stream from the loader makes SetSource throw, which the catch below turns
-                // into null.
-                image.SetSource(ImageStream);
+                using (Stream ImageStream = LoadFirstImageStreamFromPath(cachePath))
+                {
+                    image = new BitmapImage();
+                    // A null stream from the loader makes SetSource throw, which the catch below turns
+                    // into null.
+                    image.SetSource(ImageStream);
+                }
 
                 return image;
             }
@@ -75,7 +77,8 @@ namespace SeldaDex._0.PublicInc
                 {
                     image = new BitmapImage();
                     // An empty folder leaves imagePath unchanged after Combine.
-                    image.SetSource(LocalFileMan.LoadCachedImage(imagePath,""));
+                    using (Stream imageStream = LocalFileMan.LoadCachedImage(imagePath,""))
+                        image.SetSource(imageStream);
                 }
             }
             catch (Exception err)
@@ -147,18 +150,12 @@ namespace SeldaDex._0.PublicInc
                     {
                         iso.CreateDirectory(imagefolder);
                     }
-                    // OpenOrCreate does not cut the file short, so writing fewer bytes than an
-                    // older copy held leaves its old tail behind.
-                    using (IsolatedStorageFileStream isoFileStream = iso.OpenFile(path, FileMode.OpenOrCreate, FileAccess.Write))
+                    // Create cuts an older copy short, so none of its tail is left behind.
+                    using (IsolatedStorageFileStream isoFileStream = iso.OpenFile(path, FileMode.Create, FileAccess.Write))
                     {
                         isoFileStream.Position = 0;
-                        // The whole source is buffered at once, so it has to report a Length and
-                        // hold no more than int.MaxValue bytes; one Read call may return fewer
-                        // bytes than asked for.
-                        int bytesize = (int)source.Length;
-                        byte[] buffer = new byte[bytesize];
-                        source.Read(buffer, 0, bytesize);
-                        isoFileStream.Write(buffer, 0, bytesize);
+                        // Copied until the source ends, however few bytes each read returns.
+                        source.CopyTo(isoFileStream);
                         isoFileStream.Flush();
                     }
                     return true;

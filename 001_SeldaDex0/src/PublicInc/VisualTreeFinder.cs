@@ -73,7 +73,7 @@ namespace SeldaDex._0.PublicInc
         /// <summary>
         /// 递归方式查找指定节点
         /// </summary>
-        public static UIElement FindElementRecursive(FrameworkElement parent, Type targetType)
+        public static UIElement FindElementRecursive(DependencyObject parent, Type targetType)
         {
             // Depth-first search by exact type equality; a subclass of targetType does not match.
             int childrenCount = VisualTreeHelper.GetChildrenCount(parent);
@@ -88,8 +88,8 @@ namespace SeldaDex._0.PublicInc
                     {
                         return child as UIElement;
                     }
-                    // A child that is not a FrameworkElement is passed on as null.
-                    result = FindElementRecursive(VisualTreeHelper.GetChild(parent, i) as FrameworkElement, targetType);
+                    // Every child is searched in turn, whether or not it is a FrameworkElement.
+                    result = FindElementRecursive(VisualTreeHelper.GetChild(parent, i), targetType);
                     if (result != null)
                     {
                         return result;
@@ -129,8 +129,8 @@ namespace SeldaDex._0.PublicInc
                 if (element is T)
                     return (T)(object)element;
 
-                // Each step descends through child index 0 only.
-                element = VisualTreeHelper.GetChild(element, 0);
+                // Each step descends through child index 0 only; a leaf ends the search.
+                element = VisualTreeHelper.GetChildrenCount(element) > 0 ? VisualTreeHelper.GetChild(element, 0) : null;
             }
 
             return null;

@@ -90,15 +90,17 @@ namespace SeldaDex._0.ViewModels
                 AdControl.LoadError();
                 return;
             }
-            StreamReader cmsResUrlSR = new StreamReader(e.Result);
-            string resData = cmsResUrlSR.ReadToEnd();
+            string resData;
+            using (StreamReader cmsResUrlSR = new StreamReader(e.Result))
+                resData = cmsResUrlSR.ReadToEnd();
             JObject jrd = JObject.Parse(resData);
-            if (jrd["status"].ToString() != "ok")
+            JArray jrdlist = jrd["data"] as JArray;
+            // An answer without ads is reported like a failed one.
+            if (jrd["status"].ToString() != "ok" || jrdlist.Count == 0)
             {
                 AdControl.LoadError();
                 return;
             }
-            JArray jrdlist = jrd["data"] as JArray;
             // Taken from the final element without checking productId, so it can be an entry the
             // loop below skips.
             ADModel lastmodel=GetADModel(jrdlist[jrdlist.Count - 1] as JObject);

@@ -104,11 +104,12 @@ namespace SeldaDex._0.ViewModels
         {
             
             PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;//设置锁屏启用
-            //回调失败事件
+            //回调失败事件；取消可能发生在排队之后，所以在UI线程上再检查一次
             if (DownloadCompleted != null)
                 Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    DownloadCompleted(false);
+                    if (DownloadCompleted != null)
+                        DownloadCompleted(false);
                 }));
             Helper.ShowToastPrompt("下载过程中出现错误，请重试！");
 
@@ -116,9 +117,9 @@ namespace SeldaDex._0.ViewModels
 
 
         /// <summary>
-        /// Only a status of "ok" proceeds, and only while not cancelled; any other status returns without invoking the callback
-        /// or resetting IsBusy. The raw JSON is saved before image downloads so the list is there
-        /// for offline viewing.
+        /// Only a status of "ok" proceeds, and only while not cancelled; any other status, or no
+        /// answer (null), reports failure unless cancelled. The raw JSON is saved before image
+        /// downloads so the list is there for offline viewing.
         /// </summary>
         public void RequestComplte(JObject jobject)
         {
@@ -161,6 +162,10 @@ namespace SeldaDex._0.ViewModels
 
                     ImageDownloadEngine.DownLoadAsync();
                 }
+                else if (IsBusy)
+                {
+                    DownloadError(null);
+                }
             }
             catch (Exception e)
             {
@@ -193,11 +198,12 @@ namespace SeldaDex._0.ViewModels
                 //设置锁屏启用
                 PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
 
-                //回调成功事件
+                //回调成功事件；取消可能发生在排队之后，所以在UI线程上再检查一次
                 if (DownloadCompleted != null)
                     Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        DownloadCompleted(true);
+                        if (DownloadCompleted != null)
+                            DownloadCompleted(true);
                     }));
             }
             catch (Exception)

@@ -160,15 +160,15 @@ namespace SeldaDex._0.ViewModels
         /// </summary>
         public override void LoadNextPage()
         {
+            if (_topicHelper.IsLoaded)
+            {
+                return;
+            }
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 progressBar.Visibility = Visibility.Visible;
                 progressBar.IsIndeterminate = true;
             });
-            if (_topicHelper.IsLoaded)
-            {
-                return;
-            }
 
             curPage++;
             _topicHelper.GetTopic(curPage);
@@ -200,7 +200,7 @@ namespace SeldaDex._0.ViewModels
             analyticsParams.Add("name", model.Title.ToString());
             UmengAnalytics.onEvent("App_Click_Topic", analyticsParams);
 
-            App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=" + model.Title + "&id=" + model.UserID + "&pwd=" + model.Password + "&sn=" + model.ScreenName, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=" + Uri.EscapeDataString(model.Title) + "&id=" + Uri.EscapeDataString(model.UserID) + "&pwd=" + Uri.EscapeDataString(model.Password) + "&sn=" + Uri.EscapeDataString(model.ScreenName), UriKind.Relative));
         }
 
         /// <summary>

@@ -64,11 +64,15 @@ namespace SeldaDex._0.ViewPages
                     // 如果token过期
                     if (("," + AppString.KWBLoginTimeOutCode).IndexOf(response.specificCode) > 0)
                     {
-                        MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
-                        if (result == MessageBoxResult.OK)
+                        // The prompt and the login page need the UI thread, like the changes above.
+                        Dispatcher.BeginInvoke(() =>
                         {
-                            WBHelper.GoLoginPage();
-                        } 
+                            MessageBoxResult result = MessageBox.Show(StringResources.STRING_LOGIN_TIMEOUT, StringResources.STRING_LOGON_WB_RES, MessageBoxButton.OKCancel);
+                            if (result == MessageBoxResult.OK)
+                            {
+                                WBHelper.GoLoginPage();
+                            } 
+                        });
                     }
                     else
                     {

@@ -22,11 +22,11 @@ namespace SeldaDex._0.ViewPages
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // The page can be navigated to again when returning from elsewhere; the view model is
-            // built once, so data and page-start analytics are not repeated.
+            // built once, so data is not loaded again, while page-start pairs every page-end.
             base.OnNavigatedTo(e);
+            UmengSDK.UmengAnalytics.onPageStart("SoftWareRecommend");
             if (_sofrview != null)
                 return;
-            UmengSDK.UmengAnalytics.onPageStart("SoftWareRecommend");
 
             this._sofrview = new SoftWareRecommendViewModel(SoftWareView, ProgressBar);
 

@@ -39,13 +39,13 @@ namespace SeldaDex._0.ViewPages.CMSModule
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // Returning to an already loaded page, for example via Back, keeps the existing model
-            // and scroll state. This return skips base.OnNavigatedTo and the analytics page start.
+            // and scroll state; the analytics page start still pairs the page end.
+            base.OnNavigatedTo(e);
+            UmengSDK.UmengAnalytics.onPageStart("CmsDisplayPage");
             if (cmsDisplayModel != null && cmsDisplayModel.IsDataLoaded)
             {
                 return;
             }
-            base.OnNavigatedTo(e);
-            UmengSDK.UmengAnalytics.onPageStart("CmsDisplayPage");
             try
             {
                 // A missing "id" throws KeyNotFoundException, which the catch below swallows,

@@ -147,13 +147,13 @@ namespace SeldaDex._0.ViewPages.CMSModule
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
-            // OnNavigatedTo also runs when returning to this page, so the query string is read and
-            // the page-start event logged only once.
+            // OnNavigatedTo also runs when returning to this page, so the query string is read
+            // only once; the page-start event pairs every page end.
+            UmengAnalytics.onPageStart("CmsZoomPage");
             if (this.IsNavigatedTo)
                 return;
 
             this.IsNavigatedTo = true;
-            UmengAnalytics.onPageStart("CmsZoomPage");
 
             // "wb" selects the microblog source with scaling off, "cms" the CMS source with
             // scaling on; a missing or other value leaves the source as CMS and IsScale unchanged.
@@ -276,14 +276,14 @@ namespace SeldaDex._0.ViewPages.CMSModule
 
         /// <summary>
         /// The Click handler is detached until the save finishes, so repeated taps cannot start
-        /// overlapping saves; the finally block reattaches it.
+        /// overlapping saves; the finally block reattaches it to the tapped button.
         /// </summary>
         private void btnsave_Click(object sender, EventArgs e)
         {
             (sender as ApplicationBarIconButton).Click -= new EventHandler(btnsave_Click);
             var bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(bwSave_DoWork);
-            bw.RunWorkerAsync();
+            bw.RunWorkerAsync(sender);
         }
 
         /// <summary>
@@ -335,16 +335,17 @@ namespace SeldaDex._0.ViewPages.CMSModule
             finally
             {
                 // Runs on every exit path, including the early returns, and reattaches the handler
-                // to Buttons[1], which must still be the Save button at that moment.
+                // to the tapped Save button; a bar rebuilt meanwhile has its own Save handler.
                 Dispatcher.BeginInvoke(() =>
                 {
-                    (ApplicationBar.Buttons[1] as ApplicationBarIconButton).Click += new EventHandler(btnsave_Click);
+                    (e.Argument as ApplicationBarIconButton).Click += new EventHandler(btnsave_Click);
                 });
             }
             // Reached only on a successful save: shows a copy of the current picture and plays the
-            // save animation over it.
+            // save animation over it, unless Back has released the zoom control meanwhile.
             Dispatcher.BeginInvoke(() =>
             {
+                if (null == ZoomItemCtrl) return;
                 ZoomItemCtrl.CanvasZoomControl.ImageSource = Helper.GetFirst(ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex].OrignBitmap,
                     ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex].ImageWidth, ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex].ImageHeight);
                 ZoomItemCtrl.CanvasZoomControl.Visibility = Visibility.Visible;
@@ -357,6 +358,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
         }
         void storyboard_Completed(object sender, EventArgs e)
         {
+            if (null == ZoomItemCtrl) return;
             ZoomItemCtrl.CanvasZoomControl.Visibility = Visibility.Collapsed;
             ZoomItemCtrl.CanvasZoomControl.Opacity=1;
         }
@@ -368,6 +370,8 @@ namespace SeldaDex._0.ViewPages.CMSModule
         /// <param name="isEnabled"></param>
         private void EnabledBar(bool isEnabled)
         {
+            // The one-button Submit bar of an open share panel is left as it is.
+            if (ApplicationBar.Buttons.Count < 2) return;
             (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = isEnabled;
             (ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = isEnabled;
         }

@@ -34,11 +34,11 @@ namespace SeldaDex._0.ViewPages.WBModule
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
+            UmengSDK.UmengAnalytics.onPageStart("WBStatusPage");
             // Back navigation raises OnNavigatedTo again; without this early return the column
             // would be rebuilt and the query string re-read.
             if (IsNavigatedTo) { return; }
             IsNavigatedTo = true;
-            UmengSDK.UmengAnalytics.onPageStart("WBStatusPage");
             // Any "type" value other than "topic" or "weibo" leaves this new Column with its
             // default values.
             wbStatusModel.wbColumn = new Column();

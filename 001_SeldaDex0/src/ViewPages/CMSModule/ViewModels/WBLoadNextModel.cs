@@ -56,6 +56,9 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
                 else
                     return;
             }
+            // A null column in settings ends here, before the helpers read its token.
+            if (wbColumn == null)
+                return;
             if (_sina == null)
             {
                 _sina = new SinaWeibo();
@@ -67,10 +70,6 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
                 _cartoon = new CartoonHelper();
                 _cartoon.HttpLoaderComplete += new WebCommonParams.HttpLoaderCompleteEventHandler(_cartoon_HttpLoaderComplete);
             }
-            // This check comes after the helpers are built, so a null column in settings still
-            // creates them.
-            if (wbColumn == null)
-                return;
             // iTotalPage is only set when a page comes back empty, so paging stops at the page
             // that returned no posts.
             if (iPageNum == iTotalPage)

@@ -58,15 +58,19 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
         public TGridItemStyle ItemStyle { get; set; }
 
         /// <summary>
-        /// Creates a new loader each time, so handlers from an earlier loader no longer feed this
-        /// list.
+        /// Creates a new loader each time and detaches the earlier one, so its answers no longer
+        /// feed this list; paging starts over with the last page unknown.
         /// </summary>
         public override void LoadFirstPage()
         {
+            if (_cartoon != null)
+                _cartoon.HttpLoaderComplete -= new SeldaDex._0.EngineLib.WebCommonParams.HttpLoaderCompleteEventHandler(cartoon_HttpLoaderComplete);
             _cartoon = new CartoonHelper();
             _cartoon.HttpLoaderComplete += new SeldaDex._0.EngineLib.WebCommonParams.HttpLoaderCompleteEventHandler(cartoon_HttpLoaderComplete);
 
             curPage = 1;
+            totalPage = -1;
+            notifyMsg = false;
             IsDataLoaded = true;
 
 
@@ -142,24 +146,23 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
 
         /// <summary>
         /// Parses one page from the content service. Any exception, including a missing "status" or
-        /// "data" key, marks this page as the last one.
+        /// "data" key, marks this page as the last one; a listener gets null for it instead.
         /// </summary>
         private void cartoon_HttpLoaderComplete(object sender, string jsonStr)
         {
             try
             {
                 JObject jObject = JObject.Parse(jsonStr);
+                // When a listener is set, it receives the raw JSON whatever its status, and no grid
+                // items are added.
+                if (RequestComplte != null)
+                {
+                    RequestComplte(jObject);
+                    return;
+                }
                 if (jObject["status"].ToString() == "ok")
                 {
                     JArray statusesArray = jObject["data"] as JArray;
-
-                    // When a listener is set, it receives the raw JSON and no grid items are
-                    // added.
-                    if (RequestComplte != null)
-                    {
-                        RequestComplte(jObject);
-                        return;
-                    }
 
                     // An empty first page shows the no-results tip instead of an empty grid.
                     if (statusesArray.Count == 0 && ListControl.ListCtrlViewModel.Count == 0)
@@ -223,6 +226,11 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             }
             catch (Exception)
             {
+                if (RequestComplte != null)
+                {
+                    RequestComplte(null);
+                    return;
+                }
                 totalPage = curPage;
 
                 if (ListControl.ListCtrlViewModel.Count == 0)
@@ -323,14 +331,11 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
 
         public override void ListControl_LoadNextPage(object sender, RoutedEventArgs e)
         {
-            // Only content service loads are checked for an active request; the signed-in path has
-            // no such check.
-            if(IsLogin == false)
+            // Content service and signed-in loads both go through _cartoon, so both wait for its
+            // active request.
+            if (_cartoon.IsBusy)
             {
-                if (_cartoon.IsBusy)
-                {
-                    return;
-                }
+                return;
             }
 
             base.ListControl_LoadNextPage(sender, e);
@@ -475,6 +480,11 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             }
             catch (Exception)
             {
+                if (RequestComplte != null)
+                {
+                    RequestComplte(null);
+                    return;
+                }
                 totalPage = curPage;
 
                 if (ListControl.ListCtrlViewModel.Count == 0)
