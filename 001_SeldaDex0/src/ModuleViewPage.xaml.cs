@@ -82,7 +82,7 @@ namespace SeldaDex._0
                     CmsCommonParams.KSid = aObj["sid"].ToString();
                     // Persisting the uid means later starts take the logon branch instead of
                     // registering again.
-                    Helper.SaveDriversUID(CmsCommonParams.KUid);
+                    Helper.SaveDeviceUID(CmsCommonParams.KUid);
                 }
                 else if (cmsApiType == CmsResHelper.TCmsApiType.EQCResLogon)
                 {
@@ -200,8 +200,8 @@ namespace SeldaDex._0
                 _cmsResHelper.QCResLogin(CmsCommonParams.KUid);
             }
             // While the ad control is hidden or shown, the pivot stops taking touches; see
-            // IsVisibial.
-            wbModelView.adCtrl.IsVisibial += new CustomADCtrl.IsVisibialHandler(IsVisibial);
+            // IsVisible.
+            wbModelView.adCtrl.IsVisible += new CustomADCtrl.IsVisibleHandler(IsVisible);
 
             _topicListViewModel = new TopicListViewModel(TopicView, ProgressBar);
         }
@@ -210,10 +210,10 @@ namespace SeldaDex._0
         /// Turning hit testing off schedules it back on after one second, so the pivot can never
         /// stay locked.
         /// </summary>
-        private void IsVisibial(bool IsVisibial)
+        private void IsVisible(bool IsVisible)
         {
-            panoramaCtrl.IsHitTestVisible = IsVisibial;
-            if (!IsVisibial)
+            panoramaCtrl.IsHitTestVisible = IsVisible;
+            if (!IsVisible)
             {
                 BackgroundWorker bw = new BackgroundWorker();
                 bw.DoWork += new DoWorkEventHandler(bwPanoramaVisible_DoWork);
@@ -224,7 +224,7 @@ namespace SeldaDex._0
 
         void bwPanoramaVisible_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            IsVisibial(true);
+            IsVisible(true);
         }
 
         void bwPanoramaVisible_DoWork(object sender, DoWorkEventArgs e)

@@ -26,7 +26,7 @@ namespace SeldaDex._0.CustomCtrl
         // 隐藏分页控件
         public delegate void HiddenTipEventHandle();
 
-        public delegate void IsVisibialHandler(bool IsVisibial);
+        public delegate void IsVisibleHandler(bool IsVisible);
 
         private DispatcherTimer _timer;
 
@@ -42,7 +42,7 @@ namespace SeldaDex._0.CustomCtrl
 
         public HiddenTipEventHandle HiddenTip;
 
-        public IsVisibialHandler IsVisibial;
+        public IsVisibleHandler IsVisible;
 
         private ADViewModel _adViewModel;
 
@@ -86,9 +86,9 @@ namespace SeldaDex._0.CustomCtrl
 
             // 初始化Image
             var imageView = new Image();
-            var metmap = new BitmapImage();
-            metmap.UriSource = new Uri(model.ImageURL, UriKind.RelativeOrAbsolute);
-            imageView.Source = metmap;
+            var bitmap = new BitmapImage();
+            bitmap.UriSource = new Uri(model.ImageURL, UriKind.RelativeOrAbsolute);
+            imageView.Source = bitmap;
             imageView.ImageOpened += image_ImageOpened;
             imageView.Stretch = Stretch.UniformToFill;
             imageView.Opacity = 0;
@@ -278,17 +278,17 @@ namespace SeldaDex._0.CustomCtrl
 
         private void GestureListener_GestureBegin(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
-            if (IsVisibial != null)
+            if (IsVisible != null)
             {
-                IsVisibial(false);
+                IsVisible(false);
             }
         }
 
         private void GestureListener_GestureCompleted(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
-            if (IsVisibial != null)
+            if (IsVisible != null)
             {
-                IsVisibial(true);
+                IsVisible(true);
             }
         }
 

@@ -69,10 +69,10 @@ namespace SeldaDex._0.CustomCtrl
             // and paints the hint grey instead of black.
             if (txtContent.Text != StringResources.STRING_WEIBO_FEEDBACK)
             {
-                var lenth = txtContent.Text.Length;
+                var length = txtContent.Text.Length;
                 // Characters left, e.g. MaxLength 140 with 25 typed gives 115.
-                lenth = txtContent.MaxLength - lenth;
-                lableSize.Text = lenth.ToString();
+                length = txtContent.MaxLength - length;
+                lableSize.Text = length.ToString();
                 txtContent.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
             }
             else

@@ -69,7 +69,7 @@ namespace SeldaDex._0.CustomCtrl
             work.RunWorkerAsync();
         }
 
-        private void ExitProssBar_Loaded(object sender, RoutedEventArgs e)
+        private void ExitProgressBar_Loaded(object sender, RoutedEventArgs e)
         {
             // This blocks the UI thread for one second before the worker starts.
             Thread.Sleep(1000);

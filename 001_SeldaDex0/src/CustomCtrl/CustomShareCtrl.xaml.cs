@@ -31,7 +31,7 @@ namespace SeldaDex._0.CustomCtrl
         /// only when the post succeeds.
         /// </summary>
         public event ShareCompleteEventHandler HttpCompleteEventHandler;
-        public ItemViewModel SharModel { get; set; }
+        public ItemViewModel ShareModel { get; set; }
         public CustomShareCtrl()
         {
             InitializeComponent();
@@ -89,7 +89,7 @@ namespace SeldaDex._0.CustomCtrl
             // The upload runs off the UI thread; the trimmed text goes through as the worker
             // argument.
             BackgroundWorker _bw = new BackgroundWorker();
-            _bw.DoWork += new DoWorkEventHandler(_bwShar_DoWork);
+            _bw.DoWork += new DoWorkEventHandler(_bwShare_DoWork);
             _bw.WorkerSupportsCancellation = true;
             _bw.RunWorkerAsync(strctx);
         }
@@ -100,7 +100,7 @@ namespace SeldaDex._0.CustomCtrl
         /// Runs on the worker thread, so it reads only its argument and stored settings, never the
         /// text box.
         /// </summary>
-        void _bwShar_DoWork(object sender, DoWorkEventArgs e)
+        void _bwShare_DoWork(object sender, DoWorkEventArgs e)
         {
             WBUserInfo info = null;
             IsolatedStorageSettings.ApplicationSettings.TryGetValue<WBUserInfo>(AppSetting.KWbUserInfo, out info);
@@ -114,7 +114,7 @@ namespace SeldaDex._0.CustomCtrl
             _Sina.Access_Token = info.access_Token;
 
             string text = e.Argument.ToString();
-            IWebResTask iTask = SharModel as IWebResTask;
+            IWebResTask iTask = ShareModel as IWebResTask;
             // A WBStatus picture is stored as its StatusId plus ".jpg", other items under their
             // ImageName; backslashes become forward slashes, so "cache\1" with "42.jpg" gives
             // "cache/1/42.jpg".

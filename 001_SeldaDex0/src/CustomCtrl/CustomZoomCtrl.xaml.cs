@@ -30,7 +30,7 @@ namespace SeldaDex._0.CustomCtrl
         public const double KMaxOffsetWidth = 240;
         public const double KMaxOffsetHeight = 400;
          private const double KOffSetTransformY = 36;
-        public delegate void ScaleScrollEnent();
+        public delegate void ScaleScrollEvent();
         public delegate void ImageReLoadEvent(TScrollMode mode);
 
         #region gets
@@ -331,7 +331,7 @@ namespace SeldaDex._0.CustomCtrl
 
         #region events
         public ImageReLoadEvent ImageReload;
-        public ScaleScrollEnent ScaleSmall;
+        public ScaleScrollEvent ScaleSmall;
         #endregion
     }
 }

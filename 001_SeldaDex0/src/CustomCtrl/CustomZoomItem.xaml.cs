@@ -156,7 +156,7 @@ namespace SeldaDex._0.CustomCtrl
             FrameGroup = new ImageFrameGroup();
             CanvasImageView.DataContext = FrameGroup;      
             //=========================缩放相关========================            
-            CanvasZoomControl.ScaleSmall += new CustomZoomCtrl.ScaleScrollEnent(HandleScale);
+            CanvasZoomControl.ScaleSmall += new CustomZoomCtrl.ScaleScrollEvent(HandleScale);
             CanvasZoomControl.ImageReload += new CustomZoomCtrl.ImageReLoadEvent(ImageReload);                        
             //=========================图片已加载入队列========================            
             ImageEngine = new BigImageLoader();
@@ -575,7 +575,7 @@ namespace SeldaDex._0.CustomCtrl
             if (storyBoardOperator == null)
             {
                 storyBoardOperator = new Storyboard();
-                storyBoardOperator.Completed += new EventHandler(Storhboard_Completed);
+                storyBoardOperator.Completed += new EventHandler(Storyboard_Completed);
             }
             else
             {
@@ -592,7 +592,7 @@ namespace SeldaDex._0.CustomCtrl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void Storhboard_Completed(object sender, EventArgs e)
+        void Storyboard_Completed(object sender, EventArgs e)
         {
             // A snap back keeps the same picture, so only the loader is resumed. A page move
             // commits the index change and reloads the frames.
@@ -621,8 +621,8 @@ namespace SeldaDex._0.CustomCtrl
             {//将视图还原位置
                 // In strip mode every inner ScrollViewer is scrolled back to the top, so a new
                 // picture does not open mid-scroll.
-                var childrens = VisualTreeFinder.GetVisualChildCollection<ScrollViewer>(MidListBox);
-                foreach (var item in childrens)
+                var scrollViewers = VisualTreeFinder.GetVisualChildCollection<ScrollViewer>(MidListBox);
+                foreach (var item in scrollViewers)
                 {
                     item.ScrollToVerticalOffset(0);
                 }

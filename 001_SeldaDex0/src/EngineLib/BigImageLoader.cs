@@ -38,7 +38,7 @@ namespace SeldaDex._0.EngineLib
         /// 183886080 bytes is 175 x 1024 x 1024, the memory level above which the cache starts
         /// evicting.
         /// </summary>
-        public static readonly long KMaxMemroyUsage = 183886080;//175M
+        public static readonly long KMaxMemoryUsage = 183886080;//175M
 
         public BigImageLoader():base()
         {
@@ -198,7 +198,7 @@ namespace SeldaDex._0.EngineLib
             }
             // Evicts one entry when memory exceeds the cap (keeping at least one) or when there
             // are more than 8 entries.
-            if ((DeviceStatus.ApplicationCurrentMemoryUsage > KMaxMemroyUsage && CacheModelList.Count > 1) || CacheModelList.Count > 8)
+            if ((DeviceStatus.ApplicationCurrentMemoryUsage > KMaxMemoryUsage && CacheModelList.Count > 1) || CacheModelList.Count > 8)
             {
                 try
                 {

@@ -19,7 +19,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 用户的唯一标识ID
         /// </summary>
-        public static string KUid = Helper.GetDrivrsUID();
+        public static string KUid = Helper.GetDeviceUID();
         /// <summary>
         /// 用户的session id
         /// </summary>
@@ -27,7 +27,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 手机唯一序列号
         /// </summary>
-        public static string KImei = MD5.GetMd5String(Helper.GetDriversID()).ToUpper();
+        public static string KImei = MD5.GetMd5String(Helper.GetDeviceID()).ToUpper();
         /// <summary>
         /// 主渠道名
         /// </summary>

@@ -42,7 +42,7 @@ namespace SeldaDex._0.EngineLib
                 strUrl += "&requesttime=" + time;
                 strUrl += "&appkey=" + AppSetting.KSignatureAppKey;
                 // Sends an upper-case MD5 of the driver id rather than the raw value.
-                strUrl += "&imei=" + MD5.GetMd5String(Helper.GetDriversID()).ToUpper();
+                strUrl += "&imei=" + MD5.GetMd5String(Helper.GetDeviceID()).ToUpper();
                 // Spaces are removed from the device name before it goes into the query string.
                 strUrl += "&cua=" + DeviceExtendedProperties.GetValue("DeviceName").ToString().Replace(" ", "");
                 strUrl += "&verify=111";

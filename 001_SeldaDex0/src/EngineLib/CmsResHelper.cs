@@ -463,16 +463,16 @@ namespace SeldaDex._0.EngineLib
             JObject actionParam = new JObject();
             actions.Add(actionParam);
             actionParam.Add("a", HTTPFORM[(int)apiType].Action);
-            JObject actionvParams = new JObject();
+            JObject actionArgs = new JObject();
             // A null list yields an empty "args" object rather than omitting the key.
             if (paramList != null)
             {
                 foreach (WebParameter param in paramList)
                 {
-                    actionvParams.Add(param.Name, param.Value);
+                    actionArgs.Add(param.Name, param.Value);
                 }
             }
-            actionParam.Add("args", actionvParams);
+            actionParam.Add("args", actionArgs);
             actionParam.Add("m", HTTPFORM[(int)apiType].Module);
             ret.Add("actions", actions);
             return ret;

@@ -163,12 +163,12 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 当Titleb宽度比屏幕宽度大，必须水平滚动
         /// </summary>
-        public static bool PageTilteIsMove(double AWidth)
+        public static bool PageTitleIsMove(double AWidth)
         {
             // Titles wider than 430 pixels need scrolling; narrower ones stay fixed.
-            const double screenWith = 430d;
+            const double screenWidth = 430d;
 
-            return (AWidth > screenWith) ? true : false;
+            return (AWidth > screenWidth) ? true : false;
 
         }
     }

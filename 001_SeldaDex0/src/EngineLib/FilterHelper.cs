@@ -19,7 +19,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 连接完成事件
         /// </summary>
-        public event ConnectionServerEventCompleted CommectionCompleted;
+        public event ConnectionServerEventCompleted ConnectionCompleted;
 
         /// <summary>
         /// 读取开关
@@ -101,9 +101,9 @@ namespace SeldaDex._0.EngineLib
             }
             finally
             {
-                if (CommectionCompleted != null)
+                if (ConnectionCompleted != null)
                 {
-                    CommectionCompleted(IsSuccess);
+                    ConnectionCompleted(IsSuccess);
                 }
             }
         }

@@ -301,11 +301,11 @@ namespace SeldaDex._0.EngineLib
         /// 获取设备UID
         /// </summary>
         /// <returns></returns>
-        public static string GetDrivrsUID()
+        public static string GetDeviceUID()
         {
             try
             {
-                string strUid = LoadSetting<string>(AppStatistics.DiversUID);
+                string strUid = LoadSetting<string>(AppStatistics.DeviceUID);
                 return strUid == null ? "-1" : strUid;
             }
             catch
@@ -317,12 +317,12 @@ namespace SeldaDex._0.EngineLib
         /// 存储UID
         /// </summary>
         /// <param name="uid"></param>
-        public static void SaveDriversUID(string uid)
+        public static void SaveDeviceUID(string uid)
         {
             try
             {
-                DeleteFile(AppStatistics.DiversUID);
-                SaveSetting<string>(AppStatistics.DiversUID, uid);
+                DeleteFile(AppStatistics.DeviceUID);
+                SaveSetting<string>(AppStatistics.DeviceUID, uid);
             }
             catch { }
         }
@@ -330,7 +330,7 @@ namespace SeldaDex._0.EngineLib
         /// 获取一机一码
         /// </summary>
         /// <returns></returns>
-        public static string GetDriversID()
+        public static string GetDeviceID()
         {
             try
             {
@@ -413,12 +413,12 @@ namespace SeldaDex._0.EngineLib
                 //创建菜单
                 ApplicationBarMenuItem menuSave = new ApplicationBarMenuItem(StringResources.STRING_ZOOMPAGE_BUTTON_SAVE);
                 ApplicationBarMenuItem menuAbout = new ApplicationBarMenuItem(StringResources.STRING_ZOOMPAGE_BUTTON_ABOUT);
-                ApplicationBarMenuItem menuHelep = new ApplicationBarMenuItem(StringResources.STRING_ZOOMPAGE_BUTTON_HELP);
+                ApplicationBarMenuItem menuHelp = new ApplicationBarMenuItem(StringResources.STRING_ZOOMPAGE_BUTTON_HELP);
                 menuAbout.Click += new EventHandler(menuAbout_Click);
-                menuHelep.Click += new EventHandler(menuHelep_Click);
+                menuHelp.Click += new EventHandler(menuHelp_Click);
                  // The save item is created but never added. Only About and Help appear.
                  applicationBar.MenuItems.Add(menuAbout);
-                applicationBar.MenuItems.Add(menuHelep);
+                applicationBar.MenuItems.Add(menuHelp);
             }
             catch (Exception)
             {
@@ -428,7 +428,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 打开帮助页面
         /// </summary>
-        private static void menuHelep_Click(object sender, EventArgs e)
+        private static void menuHelp_Click(object sender, EventArgs e)
         {
             ((Frame)App.RootFrame).Navigate(new Uri("/ViewPages/IntroducePage.xaml", UriKind.Relative));
         }
@@ -502,9 +502,9 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         /// <param name="image"></param>
         /// <param name="width"></param>
-        /// <param name="hight"></param>
+        /// <param name="height"></param>
         /// <returns></returns>
-        public static WriteableBitmap GetFirst(ImageSource image, double width, double hight)
+        public static WriteableBitmap GetFirst(ImageSource image, double width, double height)
         {
             try
             {
@@ -512,9 +512,9 @@ namespace SeldaDex._0.EngineLib
                 imgTriedImage.Source = image;
                 imgTriedImage.Stretch = Stretch.None;
                 //修正图片显示AppPanorama 
-                hight = hight > AppValue.ScreenSize.Height ? AppValue.ScreenSize.Height : hight;
+                height = height > AppValue.ScreenSize.Height ? AppValue.ScreenSize.Height : height;
                 //WriteableBitmap创建时 宽度和高度必须为Int类型
-                WriteableBitmap b = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(hight));
+                WriteableBitmap b = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
                 b.Render(imgTriedImage, null);
                 b.Invalidate();
                 return b;
@@ -529,9 +529,9 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         /// <param name="imageStream"></param>
         /// <param name="width"></param>
-        /// <param name="hight"></param>
+        /// <param name="height"></param>
         /// <returns></returns>
-        public static WriteableBitmap CreateImageWBitmap(Stream imageStream, double width, double hight, bool IsCheck)
+        public static WriteableBitmap CreateImageWBitmap(Stream imageStream, double width, double height, bool IsCheck)
         {
             // Sizing reads and rewinds the stream, so the same stream can still be passed to
             // LoadJpeg below.
@@ -555,10 +555,10 @@ namespace SeldaDex._0.EngineLib
             // height 800 becomes 480x360, then about 1067x800.
             _Size.Height = width / _Size.Width * _Size.Height;
             _Size.Width = width;
-            if (_Size.Height < hight)
+            if (_Size.Height < height)
             {
-                _Size.Width = hight / _Size.Height * _Size.Width;
-                _Size.Height = hight;
+                _Size.Width = height / _Size.Height * _Size.Width;
+                _Size.Height = height;
             }
             // The WriteableBitmap constructor takes int sizes, so the doubles are rounded here.
             WriteableBitmap b = new WriteableBitmap(Convert.ToInt32(_Size.Width), Convert.ToInt32(_Size.Height));
@@ -567,7 +567,7 @@ namespace SeldaDex._0.EngineLib
             imgTriedImage.Source = b;
             imgTriedImage.Stretch = Stretch.None;
             //WriteableBitmap创建时 宽度和高度必须为Int类型
-            WriteableBitmap a = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(hight));
+            WriteableBitmap a = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
             a.Render(imgTriedImage, null);
             a.Invalidate();
             b = null;
@@ -583,9 +583,9 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         /// <param name="imageStream"></param>
         /// <param name="width"></param>
-        /// <param name="hight"></param>
+        /// <param name="height"></param>
         /// <returns></returns>
-        public static BitmapImage CreateImageBitmap(Stream imageStream, double width, double hight)
+        public static BitmapImage CreateImageBitmap(Stream imageStream, double width, double height)
         {
             try
             {
@@ -602,10 +602,10 @@ namespace SeldaDex._0.EngineLib
                 }
                 // After fitting the width, this also fits the height while keeping the ratio. For
                 // example, 1000x2000 into 480x800 becomes 480x960, then 400x800.
-                if (_Size.Height > hight)
+                if (_Size.Height > height)
                 {
-                    _Size.Width = _Size.Width * hight / _Size.Height;
-                    _Size.Height = hight;
+                    _Size.Width = _Size.Width * height / _Size.Height;
+                    _Size.Height = height;
                 }
                 if (_Size.Width != 0 && _Size.Height != 0)
                 {
@@ -754,10 +754,10 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 检索Home微博的磁贴背景
         /// </summary>
-        /// <param name="strCloumnName"></param>
+        /// <param name="strColumnName"></param>
         /// <param name="canThumbnail"></param>
         /// <returns></returns>
-        public static string GetWBTileBackground(string strCloumnName, bool canThumbnail)
+        public static string GetWBTileBackground(string strColumnName, bool canThumbnail)
         {
             try
             {
@@ -766,15 +766,15 @@ namespace SeldaDex._0.EngineLib
                     string strPath; string[] sfs;
                     // Prefers the original-size cache folder. The thumbnail folder is used only
                     // when canThumbnail is true, and the first .jpg returned is taken.
-                    if (store.DirectoryExists(AppString.KWBCacheRootPath + strCloumnName + AppString.KWBOriginalCacheRootPath))
+                    if (store.DirectoryExists(AppString.KWBCacheRootPath + strColumnName + AppString.KWBOriginalCacheRootPath))
                     {
-                        strPath = AppString.KWBCacheRootPath + strCloumnName + AppString.KWBOriginalCacheRootPath;
+                        strPath = AppString.KWBCacheRootPath + strColumnName + AppString.KWBOriginalCacheRootPath;
                         sfs = store.GetFileNames(strPath + "/*.jpg");
                     }
                     else
                     {
                         if (!canThumbnail) return "";
-                        strPath = AppString.KWBCacheRootPath + strCloumnName;
+                        strPath = AppString.KWBCacheRootPath + strColumnName;
                         sfs = store.GetFileNames(strPath + "/*.jpg");
                     }
                     if (sfs.Length > 0)

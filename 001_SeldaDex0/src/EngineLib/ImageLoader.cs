@@ -21,7 +21,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// 中间图显示线程
         /// </summary>
-        public const int KMaxMidlleTaskNum = 2;
+        public const int KMaxMiddleTaskNum = 2;
         /// <summary>
         /// 缩略图显示线程
         /// </summary>
@@ -79,7 +79,7 @@ namespace SeldaDex._0.EngineLib
                 if (_imageDecodeList.Count > 0)
                 {
                     // Download-only mode starts just the head entry; the next one starts when
-                    // ImageDownloadComplted removes it.
+                    // ImageDownloadCompleted removes it.
                     _imageDecodeList[0].StartTask();
                 }
             }
@@ -90,7 +90,7 @@ namespace SeldaDex._0.EngineLib
         /// 图片下载完成 
         /// </summary>
         /// <param name="IsSuccess">是否成功</param>
-        public void ImageDownloadComplted(bool IsSuccess)
+        public void ImageDownloadCompleted(bool IsSuccess)
         {
             try
             {
@@ -172,7 +172,7 @@ namespace SeldaDex._0.EngineLib
             }
             else
             {
-                entry.ImageDownloadHandle += ImageDownloadComplted;
+                entry.ImageDownloadHandle += ImageDownloadCompleted;
             } 
             _imageDecodeList.Add(entry);
         }

@@ -57,7 +57,7 @@ namespace SeldaDex._0.EngineLib
         public void GetSoftRecommend()
         {
             if (!_httpRequest.IsBusy)
-                _httpRequest.OpenReadAsync(new Uri(KServerURL2 + KSoftUrlParmerts(), UriKind.Absolute));
+                _httpRequest.OpenReadAsync(new Uri(KServerURL2 + KSoftUrlParams(), UriKind.Absolute));
         }
 
         /// <summary>

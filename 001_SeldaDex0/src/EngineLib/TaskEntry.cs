@@ -194,14 +194,14 @@ namespace SeldaDex._0.EngineLib
                             {
                                 ImageDownloadHandle.Invoke(true); return;
                             }
-                            var imagStreamCached = LocalFileMan.LoadCachedImage(webTask is WBStatus ?
+                            var imageStreamCached = LocalFileMan.LoadCachedImage(webTask is WBStatus ?
                                 (webTask as WBStatus).StatusId + ".jpg" : webTask.ImageName, DecodeMode == TDecodeMode.EThumnailMode
                                 ? webTask.CachePath : webTask.OriginlCachePath);
                             if (DecodeMode == TDecodeMode.EThumnailMode) DecodeTask.IsDecoded = true;
                             else DecodeTask.IsODecoded = true;
                             Deployment.Current.Dispatcher.BeginInvoke(() =>
                             {
-                                ImageDecodeHandle(this, imagStreamCached);
+                                ImageDecodeHandle(this, imageStreamCached);
                             });
                             // Cached web images wait five times longer: 20 × 5 = 100 ms.
                             System.Threading.Thread.Sleep(KUIThreadRunTimeout * 5);

@@ -29,7 +29,7 @@ namespace SeldaDex._0.EngineLib
         public void GetTopic(int page)
         {
             if (!_httpRequest.IsBusy)
-                _httpRequest.OpenReadAsync(new Uri(KServerURL2 + KTopicUrlParmerts(page), UriKind.Absolute));
+                _httpRequest.OpenReadAsync(new Uri(KServerURL2 + KTopicUrlParams(page), UriKind.Absolute));
         }
 
         void _httpRequest_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)

@@ -295,7 +295,7 @@ namespace SeldaDex._0.EngineLib
          {
              IsCartoonKey = true;
              WeiboSdk.PageViews.AuthenticationView.OAuth2VerifyCompleted = (success, authError, authResponse) => VerifyBack(success, authError, authResponse);
-             WeiboSdk.PageViews.AuthenticationView.OBrowserCancelled = new EventHandler(cancleEvent);
+             WeiboSdk.PageViews.AuthenticationView.OBrowserCancelled = new EventHandler(cancelEvent);
              App.RootFrame.Navigate(new Uri("/WeiboSdk;component/PageViews/AuthenticationView.xaml", UriKind.Relative));
          }
 
@@ -382,7 +382,7 @@ namespace SeldaDex._0.EngineLib
         /// <summary>
         /// Cancelled sign-in only logs the event and returns to the previous page.
         /// </summary>
-        private static void cancleEvent(object sender, EventArgs e)
+        private static void cancelEvent(object sender, EventArgs e)
         {
             UmengSDK.UmengAnalytics.onEvent("App_Login_Cancle");
 

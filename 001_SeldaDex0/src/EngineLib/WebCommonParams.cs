@@ -139,7 +139,7 @@ namespace SeldaDex._0.EngineLib
         /// 公共参数
         /// </summary>
         /// <returns>共同参数</returns>
-        protected static string PublicParmerts()
+        protected static string PublicParams()
         {
             string strUrl = "";
             string Timestamp = AppString.Timestamp;
@@ -161,9 +161,9 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         /// <param name="page">当前页</param>
         /// <returns>返回Url</returns>
-        protected string KTopicUrlParmerts(int page)
+        protected string KTopicUrlParams(int page)
         {
-            string strUrl = CMSHTTPFORM[15].HttpUrl + "?" + PublicParmerts();
+            string strUrl = CMSHTTPFORM[15].HttpUrl + "?" + PublicParams();
             strUrl += "&page=" + page;
             strUrl += "&type=cartoon";
             strUrl += "&count=100";
@@ -174,9 +174,9 @@ namespace SeldaDex._0.EngineLib
         /// 软件通知请求连接
         /// </summary>
         /// <returns></returns>
-        protected string KSoftUrlParmerts()
+        protected string KSoftUrlParams()
         {
-            string strUrl = CMSHTTPFORM[12].HttpUrl + "?" + PublicParmerts();
+            string strUrl = CMSHTTPFORM[12].HttpUrl + "?" + PublicParams();
             strUrl += "&name=" + System.Net.HttpUtility.UrlEncode(AppString.KAppName);
             strUrl += "&platform=WP7";
             return strUrl;
@@ -192,7 +192,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns> 返回Url</returns>
         protected string KCartoonSource(string account_name, string page, string count, string min_wbid)
         {
-            string strUrl = CMSHTTPFORM[2].HttpUrl + "?" + PublicParmerts();
+            string strUrl = CMSHTTPFORM[2].HttpUrl + "?" + PublicParams();
             strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
             strUrl += "&min_wbid=" + min_wbid;
             strUrl += "&page=" + page;
@@ -213,7 +213,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns> 返回Url</returns>
         protected string KCartoonSource(string account_name, string pwd, string page, string count, string min_wbid)
         {
-            string strUrl = CMSHTTPFORM[13].HttpUrl + "?" + PublicParmerts();
+            string strUrl = CMSHTTPFORM[13].HttpUrl + "?" + PublicParams();
             strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
             strUrl += "&password=" + System.Net.HttpUtility.UrlEncode(pwd);
             strUrl += "&min_wbid=" + min_wbid;

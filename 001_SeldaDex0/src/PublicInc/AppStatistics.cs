@@ -7,7 +7,7 @@ namespace SeldaDex._0.PublicInc
     /// </summary>
     public class AppStatistics
     {
-        static public String DiversUID = "DiversUID";
+        static public String DeviceUID = "DiversUID";
         static public String UMentKey = "YOUR_UMENG_APP_KEY";
     }
 }

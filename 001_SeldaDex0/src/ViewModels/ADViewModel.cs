@@ -33,7 +33,7 @@ namespace SeldaDex._0.ViewModels
         {
             get
             {
-                string param = WebCommonParams.CMSHTTPFORM[16].HttpUrl + "?" + PublicParmerts();
+                string param = WebCommonParams.CMSHTTPFORM[16].HttpUrl + "?" + PublicParams();
                 param += "&platform=WP7";
                 return param;
             }
@@ -48,37 +48,37 @@ namespace SeldaDex._0.ViewModels
 
         private ADModel GetADModel(JObject jobj)
         {
-            ADModel adModle = new ADModel();
-            adModle.ImageURL = jobj["ad_image"].ToString();
-            adModle.Text = jobj["ad_name"].ToString();
+            ADModel adModel = new ADModel();
+            adModel.ImageURL = jobj["ad_image"].ToString();
+            adModel.Text = jobj["ad_name"].ToString();
             // URL keeps the raw ad_url for the parameter lookups below; only the website type
             // replaces Link with its targetUrl.
-            adModle.URL = adModle.Link = jobj["ad_url"].ToString();
+            adModel.URL = adModel.Link = jobj["ad_url"].ToString();
             // An unknown or missing type leaves Type at its default and Link equal to the raw
             // ad_url.
-            switch (Helper.GetUrlParameter(adModle.URL, "type"))
+            switch (Helper.GetUrlParameter(adModel.URL, "type"))
             {
                 case "weibo":
-                    adModle.Type = ADType.EWeibo;
-                    adModle.UserName = Helper.GetUrlParameter(adModle.URL, "uid");
-                    adModle.Password = Helper.GetUrlParameter(adModle.URL, "pwd");
+                    adModel.Type = ADType.EWeibo;
+                    adModel.UserName = Helper.GetUrlParameter(adModel.URL, "uid");
+                    adModel.Password = Helper.GetUrlParameter(adModel.URL, "pwd");
                     break;
                 case "website":
-                    adModle.Type = ADType.EWebsite;
-                    adModle.Link = Helper.GetUrlParameter(adModle.URL, "targetUrl");
+                    adModel.Type = ADType.EWebsite;
+                    adModel.Link = Helper.GetUrlParameter(adModel.URL, "targetUrl");
                     break;
                 case "app":
-                    adModle.Type = ADType.EApp;
-                    adModle.ID = Helper.GetUrlParameter(adModle.URL, "id");
+                    adModel.Type = ADType.EApp;
+                    adModel.ID = Helper.GetUrlParameter(adModel.URL, "id");
                     break;
                 case "cms":
-                    adModle.Type = ADType.ECms;
-                    adModle.ID = Helper.GetUrlParameter(adModle.URL, "id");
+                    adModel.Type = ADType.ECms;
+                    adModel.ID = Helper.GetUrlParameter(adModel.URL, "id");
                     break;
                 default:
                     break;
             }
-            return adModle;
+            return adModel;
 
         }
 

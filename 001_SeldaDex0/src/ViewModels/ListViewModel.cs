@@ -18,7 +18,7 @@ namespace SeldaDex._0.ViewModels
 
         /// <summary>
         /// Hooks the worker and the list's item click; the parameterless constructor leaves the
-        /// worker null, so IsBackgroudRunning and LoadFirstPage throw on such an instance.
+        /// worker null, so IsBackgroundRunning and LoadFirstPage throw on such an instance.
         /// </summary>
         public ListViewModel( ListInterface listCtrl)
             : base()
@@ -44,7 +44,7 @@ namespace SeldaDex._0.ViewModels
             private set;
         }
 
-        public bool IsBackgroudRunning()
+        public bool IsBackgroundRunning()
         {
 
             return _backgroundWorker.IsBusy;
@@ -146,7 +146,7 @@ namespace SeldaDex._0.ViewModels
         /// </summary>
         public virtual void ListControl_LoadNextPage(object sender, RoutedEventArgs e)
         {
-            if (IsBackgroudRunning() || notifyMsg )
+            if (IsBackgroundRunning() || notifyMsg )
                 return;
             LoadNextPage();
         }

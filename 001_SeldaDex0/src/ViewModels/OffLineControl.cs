@@ -85,7 +85,7 @@ namespace SeldaDex._0.ViewModels
                         IsLogin = false,
                         IsDefault = true
                     };
-                    DownloadEngine.RequestComplte += new RequectEventHandler(RequestComplte);
+                    DownloadEngine.RequestComplete += new RequestEventHandler(RequestComplete);
                 }
                 DownloadEngine.Count = downloadnum;
                 DownloadEngine.LoadFirstPage();
@@ -121,7 +121,7 @@ namespace SeldaDex._0.ViewModels
         /// answer (null), reports failure unless cancelled. The raw JSON is saved before image
         /// downloads so the list is there for offline viewing.
         /// </summary>
-        public void RequestComplte(JObject jobject)
+        public void RequestComplete(JObject jobject)
         {
             try
             {

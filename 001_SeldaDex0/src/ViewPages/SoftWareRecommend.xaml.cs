@@ -6,7 +6,7 @@ namespace SeldaDex._0.ViewPages
 {
     public partial class SoftWareRecommend : PhoneApplicationPage
     {
-        private SoftWareRecommendViewModel _sofrview = null;
+        private SoftWareRecommendViewModel _softViewModel = null;
 
         public SoftWareRecommend()
         {
@@ -25,16 +25,16 @@ namespace SeldaDex._0.ViewPages
             // built once, so data is not loaded again, while page-start pairs every page-end.
             base.OnNavigatedTo(e);
             UmengSDK.UmengAnalytics.onPageStart("SoftWareRecommend");
-            if (_sofrview != null)
+            if (_softViewModel != null)
                 return;
 
-            this._sofrview = new SoftWareRecommendViewModel(SoftWareView, ProgressBar);
+            this._softViewModel = new SoftWareRecommendViewModel(SoftWareView, ProgressBar);
 
             // A freshly built view model is normally empty, so this usually falls through to the
             // first-page load.
-            if (_sofrview.IsDataLoaded)
+            if (_softViewModel.IsDataLoaded)
                 return;
-            _sofrview.LoadFirstPage();
+            _softViewModel.LoadFirstPage();
             SoftWareView.IsShowTip = true;
         }
 

@@ -438,7 +438,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
             // disabled until the share callback re-enables them.
             this.Focus();
             ShowLoading(true);
-            this.ShareCtrl.SharModel = this.ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex];
+            this.ShareCtrl.ShareModel = this.ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex];
             this.ShareCtrl.Share();
             (this.ShareCtrl as UIElement).IsHitTestVisible = false;
         }

@@ -71,7 +71,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
                     _cmsResHelper.QCResGetSubFile(item.ParentId, _cmsProduct.ID, iPageNum.ToString(), AppString.KMaxFrameNum.ToString());
                 }
                 else
-                    _cmsResHelper.QCResGetFileList(_cmsProduct.ID, iPageNum.ToString(), AppString.KMaxFrameNum.ToString(), Fromat);
+                    _cmsResHelper.QCResGetFileList(_cmsProduct.ID, iPageNum.ToString(), AppString.KMaxFrameNum.ToString(), Format);
             }
             catch (Exception)
             {

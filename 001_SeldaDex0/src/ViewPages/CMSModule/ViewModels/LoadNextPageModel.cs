@@ -18,7 +18,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
         protected int curPage = 0;
         protected int totalPage;
         protected bool notifymsg = false;
-        protected string Fromat = "a";
+        protected string Format = "a";
         protected bool IsLoading = false;
         public bool IsSina = false;
 

@@ -79,7 +79,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModles
             if (!bChangeCheck)
             {
                 _FilterHelper = new FilterHelper();
-                _FilterHelper.CommectionCompleted += new EngineLib.ConnectionServerEventCompleted(_FilterHelper_CommectionCompleted);
+                _FilterHelper.ConnectionCompleted += new EngineLib.ConnectionServerEventCompleted(_FilterHelper_ConnectionCompleted);
                 _FilterHelper.ConnectionServer();
             }
             else
@@ -88,7 +88,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModles
             }
         }
 
-        private void _FilterHelper_CommectionCompleted(bool open)
+        private void _FilterHelper_ConnectionCompleted(bool open)
         {
             this.LoadCurPage();
         }
@@ -232,7 +232,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModles
                     });
                 }
             }
-            catch (Exception excetion)
+            catch (Exception)
             {
                 if (ListControl.ListCtrlViewModel.Count == 0)
                 {

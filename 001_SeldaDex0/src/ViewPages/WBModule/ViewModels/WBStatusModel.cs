@@ -33,7 +33,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
     public class WBStatusModel : PageListViewModel
     {
         CartoonHelper _cartoon;
-        public RequectEventHandler RequestComplte;
+        public RequestEventHandler RequestComplete;
         SinaWeibo _sina;
         FilterHelper _FilterHelper;
         public int Count = WBHelper.KWBCount;
@@ -79,8 +79,8 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             // offline items look the same as live ones.
             if (Helper.NetworkStates == TNetworkStates.TNone)
             {
-                string josnStr = Helper.LoadSetting<string>(AppString.KWBOffLineFileCfg);
-                if (josnStr != null)
+                string jsonStr = Helper.LoadSetting<string>(AppString.KWBOffLineFileCfg);
+                if (jsonStr != null)
                 {
                     // The stored flag chooses which parser is used for the saved data, matching
                     // the source it was saved from.
@@ -94,7 +94,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
                     }
 
                     Helper.ShowToastPrompt("离线阅读模式启动");
-                    cartoon_HttpLoaderComplete(null, josnStr);
+                    cartoon_HttpLoaderComplete(null, jsonStr);
                 }
                 else
                 {
@@ -108,7 +108,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             if (appVersionFlag == false)
             {
                 _FilterHelper = new FilterHelper();
-                _FilterHelper.CommectionCompleted += new ConnectionServerEventCompleted(_FilterHelper_CommectionCompleted);
+                _FilterHelper.ConnectionCompleted += new ConnectionServerEventCompleted(_FilterHelper_ConnectionCompleted);
                 _FilterHelper.ConnectionServer();
             }
             else
@@ -122,7 +122,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
         /// microblog account, with the default credentials used when the column has no login of its
         /// own.
         /// </summary>
-        void _FilterHelper_CommectionCompleted(bool open)
+        void _FilterHelper_ConnectionCompleted(bool open)
         {
             if (open)
             {
@@ -155,9 +155,9 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
                 JObject jObject = JObject.Parse(jsonStr);
                 // When a listener is set, it receives the raw JSON whatever its status, and no grid
                 // items are added.
-                if (RequestComplte != null)
+                if (RequestComplete != null)
                 {
-                    RequestComplte(jObject);
+                    RequestComplete(jObject);
                     return;
                 }
                 if (jObject["status"].ToString() == "ok")
@@ -226,9 +226,9 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             }
             catch (Exception)
             {
-                if (RequestComplte != null)
+                if (RequestComplete != null)
                 {
-                    RequestComplte(null);
+                    RequestComplete(null);
                     return;
                 }
                 totalPage = curPage;
@@ -438,9 +438,9 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
                 JObject jObject = JObject.Parse(response.content);
                 JArray statusesArray = (JArray)jObject["statuses"];
 
-                if (RequestComplte != null)
+                if (RequestComplete != null)
                 {
-                    RequestComplte(jObject);
+                    RequestComplete(jObject);
                     return;
                 }
 
@@ -480,9 +480,9 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
             }
             catch (Exception)
             {
-                if (RequestComplte != null)
+                if (RequestComplete != null)
                 {
-                    RequestComplte(null);
+                    RequestComplete(null);
                     return;
                 }
                 totalPage = curPage;

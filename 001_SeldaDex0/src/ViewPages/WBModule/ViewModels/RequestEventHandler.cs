@@ -5,5 +5,5 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
     /// <summary>
     /// Receives the parsed JSON response object.
     /// </summary>
-    public delegate void RequectEventHandler(JObject jarray);
+    public delegate void RequestEventHandler(JObject jObject);
 }
