@@ -156,8 +156,8 @@ namespace SeldaDex._0
             }
             // Frame 1 is the caller of this handler, not the throw site; line and column are 0
             // when no debug symbols are present.
-            StackFrame oSF = new StackFrame(1);
-            UmengAnalytics.reportError("System_Error:" + e.ExceptionObject.Message + " Line:" + oSF.GetFileLineNumber().ToString() + " Num:" + oSF.GetFileColumnNumber().ToString());
+            StackFrame stackFrame = new StackFrame(1);
+            UmengAnalytics.reportError("System_Error:" + e.ExceptionObject.Message + " Line:" + stackFrame.GetFileLineNumber().ToString() + " Num:" + stackFrame.GetFileColumnNumber().ToString());
             if (Debugger.IsAttached)
             {
                 // 出现未捕获的异常时，中断进入调试器
@@ -219,8 +219,7 @@ namespace SeldaDex._0
                 info = new WBUserInfo();
             }
 
-            // Add throws on an existing key, so the old entry is removed first; the same
-            // remove-then-add pattern recurs below.
+            // Add throws on an existing key, so the old entry is removed first.
             if (IsolatedStorageSettings.ApplicationSettings.Contains(AppSetting.KWbUserInfo))
             {
                 IsolatedStorageSettings.ApplicationSettings.Remove(AppSetting.KWbUserInfo);

@@ -25,7 +25,7 @@ namespace SeldaDex._0
     {
         #region property
         private CustomExitPopCtrl _exitCtrl; 
-        private CustomScreenLoadCtrl _exitProgress;
+        private CustomScreenLoadCtrl _clearCacheProgress;
         private CmsResHelper _cmsResHelper;
         WBStatusModel _wbViewModel;
         CartoonListViewModel _cartoonViewModel;
@@ -154,12 +154,12 @@ namespace SeldaDex._0
         {
             Thread.Sleep(500);
         }
-        void ExitProgress_Completed(object sender, RunWorkerCompletedEventArgs e)
+        void ClearCacheProgress_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             Helper.ShowToastPrompt("缓存清除成功");
-            PopManage.PopClose(_exitProgress);
+            PopManage.PopClose(_clearCacheProgress);
         }
-        void ExitProgress_DoWork(object sender, DoWorkEventArgs e)
+        void ClearCacheProgress_DoWork(object sender, DoWorkEventArgs e)
         {
             // Clearing runs on the loader's worker, away from the UI thread.
             Helper.DeleteDirectory(AppString.KWBCacheRootPath);
@@ -281,12 +281,12 @@ namespace SeldaDex._0
         {
             UmengAnalytics.onEvent("System_Click_Clear_Memory");
             PopupCotainer popUp = new PopupCotainer();
-            _exitProgress = new CustomScreenLoadCtrl();
-            _exitProgress.Text = "正在清除...";
-            _exitProgress.DoWork += new DoWorkEventHandler(ExitProgress_DoWork);
-            _exitProgress.Completed += new RunWorkerCompletedEventHandler(ExitProgress_Completed);
-            _exitProgress.StartLoading();
-            popUp.Show(_exitProgress);
+            _clearCacheProgress = new CustomScreenLoadCtrl();
+            _clearCacheProgress.Text = "正在清除...";
+            _clearCacheProgress.DoWork += new DoWorkEventHandler(ClearCacheProgress_DoWork);
+            _clearCacheProgress.Completed += new RunWorkerCompletedEventHandler(ClearCacheProgress_Completed);
+            _clearCacheProgress.StartLoading();
+            popUp.Show(_clearCacheProgress);
         }
 
 

@@ -199,7 +199,7 @@ namespace SeldaDex._0.CustomCtrl
         /// <summary>
         /// 拖动事件
         /// </summary>
-        ///  <param name="sender">ih</param>
+        ///  <param name="sender"></param>
         ///  <param name="e">参数</param>
         private void GestureListener_DragDelta(object sender, DragDeltaGestureEventArgs e)
         {
@@ -212,8 +212,8 @@ namespace SeldaDex._0.CustomCtrl
         /// <summary>
         /// 拖动完成
         /// </summary>
-        /// <param name="sender">1</param>
-        /// <param name="e">1</param>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
         private void GestureListener_DragCompleted(object sender, DragCompletedGestureEventArgs e)
         {
             e.Handled = true;
@@ -299,11 +299,11 @@ namespace SeldaDex._0.CustomCtrl
             {
 
                 // 点击检查
-                if(_adViewModel._adViewModel.Count==0)
+                if(_adViewModel.ADList.Count==0)
                 {
                     return ;
                 }
-                ADModel model = _adViewModel._adViewModel[Selected];
+                ADModel model = _adViewModel.ADList[Selected];
 
                 // 提交友盟统计 
                 var analyticsParams = new Dictionary<string, string> { };

@@ -227,8 +227,8 @@ namespace SeldaDex._0.CustomCtrl
             ImageEngine.ClearAllTasks();
             ImageEngine.ClearAllCache(CurItemIndex);
             // "sum" is next plus previous page moves made while this control was shown.
-            Dictionary<string, string> event1 = new Dictionary<string, string> { { "next", dStatisticsNext.ToString() }, { "preview", dStatisticsPreview.ToString() }, { "sum", (dStatisticsNext + dStatisticsPreview).ToString() } };
-            UmengAnalytics.onEvent("App_Drag_ZoomPage_Browse", event1);
+            Dictionary<string, string> analyticsParams = new Dictionary<string, string> { { "next", dStatisticsNext.ToString() }, { "preview", dStatisticsPreview.ToString() }, { "sum", (dStatisticsNext + dStatisticsPreview).ToString() } };
+            UmengAnalytics.onEvent("App_Drag_ZoomPage_Browse", analyticsParams);
         }
 
 
@@ -287,10 +287,10 @@ namespace SeldaDex._0.CustomCtrl
 
         private void ResetImage_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker DecodeDoWork = sender as BackgroundWorker;
+            BackgroundWorker worker = sender as BackgroundWorker;
             // Cancellation is checked only once, before the work starts. A cancel that arrives
             // during LoadCurImageFrame does not interrupt it.
-            if (DecodeDoWork.CancellationPending)
+            if (worker.CancellationPending)
             {
                 e.Cancel = true;
                 return;
@@ -479,7 +479,7 @@ namespace SeldaDex._0.CustomCtrl
                 if (e.HorizontalChange > 0)
                 {
                     //滚动到上一页                
-                    if (DataModelNullOrEmpty(CurItemIndex - 1))
+                    if (IsValidIndex(CurItemIndex - 1))
                     {
                         ScrollTo(TScrollMode.EPreview, velocity);
                     }
@@ -491,7 +491,7 @@ namespace SeldaDex._0.CustomCtrl
                 else
                 {
                     //滚动到下一页                
-                    if (DataModelNullOrEmpty(CurItemIndex + 1))
+                    if (IsValidIndex(CurItemIndex + 1))
                     {
                         // More content is requested when KDistanceNum or fewer pictures remain
                         // from the current one. For example, with 20 items this fires from index
@@ -571,7 +571,7 @@ namespace SeldaDex._0.CustomCtrl
             }
 
             //计算左右移动动作的时长，分为两种情况。1.平时的手势操作 2.连续操作；慢速拖动不超过KMoveTimeSpan
-            double TimeSpan = velocity == 0 ? KMoveTimeSpan : Math.Min(KMoveTimeSpan, Math.Abs(Canvas.GetLeft(CanvasImageView) - destLeft) / Math.Abs(velocity));
+            double duration = velocity == 0 ? KMoveTimeSpan : Math.Min(KMoveTimeSpan, Math.Abs(Canvas.GetLeft(CanvasImageView) - destLeft) / Math.Abs(velocity));
             if (storyBoardOperator == null)
             {
                 storyBoardOperator = new Storyboard();
@@ -584,7 +584,7 @@ namespace SeldaDex._0.CustomCtrl
                 storyBoardOperator.Stop();
                 storyBoardOperator.Children.Clear();
             }
-            storyBoardOperator.Children.Add(DAHelper.Create(CanvasImageView, TimeSpan, destLeft, new PropertyPath(Canvas.LeftProperty)));
+            storyBoardOperator.Children.Add(DAHelper.Create(CanvasImageView, duration, destLeft, new PropertyPath(Canvas.LeftProperty)));
             storyBoardOperator.Begin();
         }
         /// <summary>
@@ -647,7 +647,7 @@ namespace SeldaDex._0.CustomCtrl
             }
             // Recentres on the middle frame after any page change.
             Canvas.SetLeft(CanvasImageView, -485);
-            if (DataModelNullOrEmpty(CurItemIndex - 1))
+            if (IsValidIndex(CurItemIndex - 1))
             {
                 FrameGroup.LeftFrame = ZoomViewModel[CurItemIndex - 1].OrignBitmap == null ? ZoomViewModel[CurItemIndex - 1].ImageBitmap : ZoomViewModel[CurItemIndex - 1].OrignBitmap;
                 if (ZoomViewModel[CurItemIndex - 1].ImageHeight < KScreenHeight)
@@ -669,7 +669,7 @@ namespace SeldaDex._0.CustomCtrl
                 // At the start of the list a bundled placeholder fills the left slot.
                 FrameGroup.LeftFrame = new BitmapImage(new Uri("/Resources/Images/left.jpg", UriKind.Relative));//显示左边占位符
             }
-            if (DataModelNullOrEmpty(CurItemIndex + 1))
+            if (IsValidIndex(CurItemIndex + 1))
             {
                 FrameGroup.RightFrame = ZoomViewModel[CurItemIndex + 1].OrignBitmap == null ? ZoomViewModel[CurItemIndex + 1].ImageBitmap : ZoomViewModel[CurItemIndex + 1].OrignBitmap;//显示大图
                 if (ZoomViewModel[CurItemIndex + 1].ImageHeight < KScreenHeight)
@@ -742,7 +742,7 @@ namespace SeldaDex._0.CustomCtrl
             {
                 if (i < iMax / 2)
                 {
-                    if (DataModelNullOrEmpty(CurItemIndex + i))
+                    if (IsValidIndex(CurItemIndex + i))
                     {
                         // A picture is queued again if it was never decoded or if its full bitmap
                         // has gone. IsODecoded is cleared first so it matches the queued state.
@@ -758,7 +758,7 @@ namespace SeldaDex._0.CustomCtrl
                     int offset = (i - iMax / 2);
                     // Offset 0 in the backward half would repeat the current picture, so that slot
                     // is skipped. With iMax 6 the backward offsets are 1 and 2.
-                    if (offset != 0 && DataModelNullOrEmpty(CurItemIndex - offset))
+                    if (offset != 0 && IsValidIndex(CurItemIndex - offset))
                     {
                         if (!ZoomViewModel[CurItemIndex - offset].IsODecoded || ZoomViewModel[CurItemIndex - offset].OrignBitmap == null)
                         {
@@ -770,7 +770,7 @@ namespace SeldaDex._0.CustomCtrl
             }
             // The spinner shows only while the current picture lacks its full bitmap. It is set
             // through the dispatcher because this method also runs on the BackgroundWorker thread.
-            if (DataModelNullOrEmpty(CurItemIndex) && (!ZoomViewModel[CurItemIndex].IsODecoded || ZoomViewModel[CurItemIndex].OrignBitmap == null))
+            if (IsValidIndex(CurItemIndex) && (!ZoomViewModel[CurItemIndex].IsODecoded || ZoomViewModel[CurItemIndex].OrignBitmap == null))
             {
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
@@ -804,7 +804,7 @@ namespace SeldaDex._0.CustomCtrl
         /// </summary>
         /// <param name="index"></param>
         /// <returns></returns>
-        private bool DataModelNullOrEmpty(int index)
+        private bool IsValidIndex(int index)
         {
             // Returns true when the index is usable.
             if (index >= 0 && index < ZoomViewModel.Count)
@@ -837,11 +837,11 @@ namespace SeldaDex._0.CustomCtrl
                 }
                 FrameGroup.MidFrame = ZoomViewModel[CurItemIndex].OrignBitmap is WriteableBitmap ? ZoomViewModel[CurItemIndex].OrignBitmap as WriteableBitmap : ZoomViewModel[CurItemIndex].ImageBitmap as WriteableBitmap;
             }
-            else if (DataModelNullOrEmpty(CurItemIndex + 1) && entry.DecodeTask == ZoomViewModel[CurItemIndex + 1])
+            else if (IsValidIndex(CurItemIndex + 1) && entry.DecodeTask == ZoomViewModel[CurItemIndex + 1])
             {   //产生的翻页效果
                 FrameGroup.RightFrame = ZoomViewModel[CurItemIndex + 1].OrignBitmap == null ? ZoomViewModel[CurItemIndex + 1].ImageBitmap : ZoomViewModel[CurItemIndex + 1].OrignBitmap;
             }
-            else if (DataModelNullOrEmpty(CurItemIndex - 1) && entry.DecodeTask == ZoomViewModel[CurItemIndex - 1])
+            else if (IsValidIndex(CurItemIndex - 1) && entry.DecodeTask == ZoomViewModel[CurItemIndex - 1])
             {
                 FrameGroup.LeftFrame = ZoomViewModel[CurItemIndex - 1].OrignBitmap == null ? ZoomViewModel[CurItemIndex - 1].ImageBitmap : ZoomViewModel[CurItemIndex - 1].OrignBitmap;
             }
@@ -1024,10 +1024,10 @@ namespace SeldaDex._0.CustomCtrl
                     else
                     {
                         //summit stack panel
-                        List<Image> lic = new List<Image>();
+                        List<Image> strips = new List<Image>();
                         // A null frame still publishes an empty list, so the ListBox clears
                         // instead of keeping the previous picture's strips.
-                        if (value == null) { MidStackPanel = lic; return; }
+                        if (value == null) { MidStackPanel = strips; return; }
                         Image image = new Image();
                         image.Source = value;
                         // prevent the image container event conflict
@@ -1062,14 +1062,14 @@ namespace SeldaDex._0.CustomCtrl
                                 newimage.Width = bitmap.PixelWidth;
                                 newimage.Height = bitmap.PixelHeight;
                                 newimage.SetValue(TiltEffect.TiltEffect.SuppressTiltProperty, true);
-                                lic.Add(newimage);
+                                strips.Add(newimage);
                             }
                         }
                         else
                         {
-                            lic.Add(image);
+                            strips.Add(image);
                         }
-                        MidStackPanel = lic;
+                        MidStackPanel = strips;
                     }
                 }
             }

@@ -141,21 +141,21 @@ namespace SeldaDex._0.EngineLib
         {
             double distance = 50;
             Storyboard sb = new Storyboard();
-            DoubleAnimation da1;
+            DoubleAnimation da;
 
             // Duration scales with distance at 50 pixels per second, e.g. offset 0 and width 300
             // gives 6 seconds.
             double timespan = (Math.Abs((Dependobj as CompositeTransform).TranslateX) + textBlock.ActualWidth) / 50;
             // Ends 50 pixels past the text's own width, so the title leaves fully before any
             // restart.
-            da1 = Create(Dependobj, timespan, -textBlock.ActualWidth - distance, new PropertyPath(CompositeTransform.TranslateXProperty));
+            da = Create(Dependobj, timespan, -textBlock.ActualWidth - distance, new PropertyPath(CompositeTransform.TranslateXProperty));
             // On a rerun after the first pass, the scroll starts from 480, the right edge, instead
             // of from the current offset.
             if ((Dependobj as CompositeTransform).TranslateX != 0)
             {
-                da1.From = 480;
+                da.From = 480;
             }
-            sb.Children.Add(da1);
+            sb.Children.Add(da);
             return sb;
         }
 

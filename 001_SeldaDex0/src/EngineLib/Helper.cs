@@ -469,22 +469,18 @@ namespace SeldaDex._0.EngineLib
                     break;
                 }
             }
-            // The names are crossed: the bytes at i+5..i+6 go into _Width and the bytes at
-            // i+7..i+8 into _height, and the returned Size swaps them back, so Size.Width comes
-            // from i+7..i+8 and Size.Height from i+5..i+6. Keep both swaps together or the axes
-            // flip.
-            String _Width = HeightBytes[0].ToString("X2") + HeightBytes[1].ToString("X2");
-            String _height = WidthBytes[0].ToString("X2") + WidthBytes[1].ToString("X2");
+            String _height = HeightBytes[0].ToString("X2") + HeightBytes[1].ToString("X2");
+            String _width = WidthBytes[0].ToString("X2") + WidthBytes[1].ToString("X2");
             // Two bytes read big-endian through a hex string, e.g. 0x03 0x20 gives "0320", which
             // is 800.
-            double _resultWidth = Convert.ToInt32(_Width, 16);
-            double _resultheight = Convert.ToInt32(_height, 16);
-            // Caps the value from i+7..i+8 at 480 and scales the other value by the same ratio,
-            // e.g. 1200 and 900 become 480 and 360.
-            if (_resultheight > 480)
+            double _resultHeight = Convert.ToInt32(_height, 16);
+            double _resultWidth = Convert.ToInt32(_width, 16);
+            // Caps the width at 480 and scales the height by the same ratio, e.g. 1200 and 900
+            // become 480 and 360.
+            if (_resultWidth > 480)
             {
-                _resultWidth = _resultWidth * 480 / _resultheight;
-                _resultheight = 480;
+                _resultHeight = _resultHeight * 480 / _resultWidth;
+                _resultWidth = 480;
             }
             _streamBytes = null;
             _searchBytes = null;
@@ -493,9 +489,7 @@ namespace SeldaDex._0.EngineLib
             // Forces a collection after dropping the full-image byte array, since the whole file
             // was copied into memory.
             GC.Collect();
-            // The arguments are passed as (height, width) on purpose to undo the crossed names
-            // above.
-            return new Size(_resultheight, _resultWidth);
+            return new Size(_resultWidth, _resultHeight);
         }
         /// <summary>
         /// 获取尺寸
@@ -514,10 +508,10 @@ namespace SeldaDex._0.EngineLib
                 //修正图片显示AppPanorama 
                 height = height > AppValue.ScreenSize.Height ? AppValue.ScreenSize.Height : height;
                 //WriteableBitmap创建时 宽度和高度必须为Int类型
-                WriteableBitmap b = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
-                b.Render(imgTriedImage, null);
-                b.Invalidate();
-                return b;
+                WriteableBitmap bitmap = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
+                bitmap.Render(imgTriedImage, null);
+                bitmap.Invalidate();
+                return bitmap;
             }
             catch (Exception)
             {
@@ -561,22 +555,22 @@ namespace SeldaDex._0.EngineLib
                 _Size.Height = height;
             }
             // The WriteableBitmap constructor takes int sizes, so the doubles are rounded here.
-            WriteableBitmap b = new WriteableBitmap(Convert.ToInt32(_Size.Width), Convert.ToInt32(_Size.Height));
-            b.LoadJpeg(imageStream);
+            WriteableBitmap sourceBitmap = new WriteableBitmap(Convert.ToInt32(_Size.Width), Convert.ToInt32(_Size.Height));
+            sourceBitmap.LoadJpeg(imageStream);
             Image imgTriedImage = new Image();
-            imgTriedImage.Source = b;
+            imgTriedImage.Source = sourceBitmap;
             imgTriedImage.Stretch = Stretch.None;
             //WriteableBitmap创建时 宽度和高度必须为Int类型
-            WriteableBitmap a = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
-            a.Render(imgTriedImage, null);
-            a.Invalidate();
-            b = null;
+            WriteableBitmap resultBitmap = new WriteableBitmap(Convert.ToInt32(width), Convert.ToInt32(height));
+            resultBitmap.Render(imgTriedImage, null);
+            resultBitmap.Invalidate();
+            sourceBitmap = null;
             imgTriedImage.Source = null;
             imgTriedImage = null;
             // The stream is disposed here, so callers must not use it after this call, including
             // the default picture stream when it was swapped in.
             imageStream.Dispose();
-            return a;
+            return resultBitmap;
         }
         /// <summary>
         /// 原来的加载图片函数

@@ -9,36 +9,36 @@ namespace SeldaDex._0.PublicInc
         /// <summary>
         /// Backing delegate for PropertyChanged, updated without locks.
         /// </summary>
-        private PropertyChangedEventHandler _p;
+        private PropertyChangedEventHandler _propertyChanged;
 
         public event PropertyChangedEventHandler PropertyChanged
         {
             add
             {
-                PropertyChangedEventHandler _p2;
+                PropertyChangedEventHandler comparand;
 
-                PropertyChangedEventHandler _p3 = _p;
+                PropertyChangedEventHandler current = _propertyChanged;
                 // Compare-and-swap loop: retry until no other thread replaced the delegate between
                 // reading and writing it.
                 do
                 {
-                    _p2 = _p3;
-                    PropertyChangedEventHandler _p4 = (PropertyChangedEventHandler)System.Delegate.Combine(_p2, value);
-                    _p3 = System.Threading.Interlocked.CompareExchange(ref _p, _p4, _p2);
-                } while (_p3 != _p2);
+                    comparand = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)System.Delegate.Combine(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _propertyChanged, updated, comparand);
+                } while (current != comparand);
             }
 
             remove
             {
-                PropertyChangedEventHandler _p2;
+                PropertyChangedEventHandler comparand;
 
-                PropertyChangedEventHandler _p3 = _p;
+                PropertyChangedEventHandler current = _propertyChanged;
                 do
                 {
-                    _p2 = _p3;
-                    PropertyChangedEventHandler _p4 = (PropertyChangedEventHandler)System.Delegate.Remove(_p2, value);
-                    _p3 = System.Threading.Interlocked.CompareExchange(ref _p, _p4, _p2);
-                } while (_p3 != _p2);
+                    comparand = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)System.Delegate.Remove(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _propertyChanged, updated, comparand);
+                } while (current != comparand);
             }
         }
 
@@ -48,7 +48,7 @@ namespace SeldaDex._0.PublicInc
         {
             // Copied to a local so a concurrent unsubscribe cannot null it between the check and
             // the call.
-            var handler = _p;
+            var handler = _propertyChanged;
             if (handler != null)
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -19,13 +19,13 @@ namespace SeldaDex._0.ViewModels
     /// </summary>
     public class ADViewModel : WebCommonParams
     {
-        public List<ADModel> _adViewModel { get; set; }
+        public List<ADModel> ADList { get; set; }
 
         private ADinterface AdControl;
 
         public ADViewModel(ADinterface ad)
         {
-            _adViewModel = new List<ADModel>();
+            ADList = new List<ADModel>();
             AdControl = ad;
         }
 
@@ -104,8 +104,8 @@ namespace SeldaDex._0.ViewModels
             // Taken from the final element without checking productId, so it can be an entry the
             // loop below skips.
             ADModel lastmodel=GetADModel(jrdlist[jrdlist.Count - 1] as JObject);
-            _adViewModel.Add(lastmodel);
-            // Items go into _adViewModel at once, but the control receives them in the order these
+            ADList.Add(lastmodel);
+            // Items go into ADList at once, but the control receives them in the order these
             // UI-thread calls are queued.
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
@@ -119,7 +119,7 @@ namespace SeldaDex._0.ViewModels
             admodel.ImageURL = "/Resources/Images/software.jpg";
             admodel.Type = ADType.ELocal;
             admodel.Link = "/ViewPages/SoftWareRecommend.xaml";
-            _adViewModel.Add(admodel);
+            ADList.Add(admodel);
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 AdControl.Add(admodel);
@@ -132,7 +132,7 @@ namespace SeldaDex._0.ViewModels
                 ADModel model = GetADModel(jrdlist[i] as JObject);
                 if (Helper.GetUrlParameter(model.URL, "productId") == CmsCommonParams.KProductId)
                 {
-                    _adViewModel.Add(model);
+                    ADList.Add(model);
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
                         AdControl.Add(model);
@@ -143,8 +143,8 @@ namespace SeldaDex._0.ViewModels
             }
             // Counts entries before the trailing local slide, minus one; with 3 matching entries
             // that is 5 - 1 = 4.
-            AdControl.Count=_adViewModel.Count-1;
-            _adViewModel.Add(admodel);
+            AdControl.Count=ADList.Count-1;
+            ADList.Add(admodel);
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 AdControl.Add(admodel);

@@ -89,16 +89,16 @@ namespace SeldaDex._0.ViewModels
                 if (jCMS["status"].ToString() == "ok")
                 {
                     // 为JArray属性赋值.
-                    JArray jBooks = jCMS["data"] as JArray;
-                    if(jBooks.Count==0)
+                    JArray jTopics = jCMS["data"] as JArray;
+                    if(jTopics.Count==0)
                     {
                         _topicHelper.IsLoaded = true;
                         Helper.ShowToastPrompt(StringResources.STRING_LOAD_COMPLETE_MSG);
                         return ;
                     }
-                    for (int i = 0; i < jBooks.Count; i++)
+                    for (int i = 0; i < jTopics.Count; i++)
                     {
-                        TopicItemViewModel item = GetModel(jBooks[i] as JObject);
+                        TopicItemViewModel item = GetModel(jTopics[i] as JObject);
                         if (item == null) continue;
 
                         Deployment.Current.Dispatcher.BeginInvoke(delegate()

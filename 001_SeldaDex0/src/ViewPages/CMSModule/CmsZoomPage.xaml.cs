@@ -33,7 +33,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
         /// <summary>
         /// 是否来自微博源（否则为CMS源）
         /// </summary>
-        private bool IsFromWBorCMS;
+        private bool IsFromWB;
         /// <summary>
         /// 是否导航过
         /// </summary>
@@ -81,12 +81,12 @@ namespace SeldaDex._0.ViewPages.CMSModule
             // are marshalled through the dispatcher.
             ShowLoading(false);
 
-            WBUserInfo WbUserInfo = null;
-            // If no user info has been stored, TryGetValue leaves WbUserInfo null and reading UID
+            WBUserInfo userInfo = null;
+            // If no user info has been stored, TryGetValue leaves userInfo null and reading UID
             // throws before the UI is restored.
-            IsolatedStorageSettings.ApplicationSettings.TryGetValue<WBUserInfo>(AppSetting.KWbUserInfo, out WbUserInfo);
+            IsolatedStorageSettings.ApplicationSettings.TryGetValue<WBUserInfo>(AppSetting.KWbUserInfo, out userInfo);
             Dictionary<string, string> shareinfo = new Dictionary<string, string>();
-            shareinfo.Add("uid", WbUserInfo.UID);
+            shareinfo.Add("uid", userInfo.UID);
             UmengAnalytics.onEvent(IsSuccess ? "App_Share_Success" : "App_Share_Failure", shareinfo);
 
             // On failure the share panel stays open and its input is re-enabled so the user can
@@ -162,11 +162,11 @@ namespace SeldaDex._0.ViewPages.CMSModule
                 switch (NavigationContext.QueryString["form"])
                 {
                     case "wb":
-                        this.IsFromWBorCMS = true;
+                        this.IsFromWB = true;
                         ZoomItemCtrl.IsScale = false;
                         break;
                     case "cms":
-                        this.IsFromWBorCMS = false;
+                        this.IsFromWB = false;
                         ZoomItemCtrl.IsScale = true;
                         break;
                 }
@@ -185,7 +185,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
             // LoadNext can arrive.
             if (null == LoadModel)
             {
-                if (this.IsFromWBorCMS)
+                if (this.IsFromWB)
                         LoadModel = new WBLoadNextModel();
                 else
                         LoadModel = new CMSLoadNextModel();

@@ -6,8 +6,7 @@ using SeldaDex._0.ViewModels;
 namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
 {
     /// <summary>
-    /// Base paging model; subclasses override LoadNextPage and track pages through curPage and
-    /// totalPage.
+    /// Base paging model; subclasses override LoadNextPage.
     /// </summary>
     public class LoadNextPageModel
     {
