@@ -261,7 +261,7 @@ namespace SeldaDex._0.CustomCtrl
             {
                 Canvas.SetLeft(CanvasImageView, -Count * KGridWidth); 
             }
-            ADTip.Selected = Math.Abs(Convert.ToInt32(Canvas.GetLeft(CanvasImageView)) / KGridWidth) - 1; ;
+            ADTip.Selected = Math.Abs(Convert.ToInt32(Canvas.GetLeft(CanvasImageView)) / KGridWidth) - 1;
             StartTime();
 
         }

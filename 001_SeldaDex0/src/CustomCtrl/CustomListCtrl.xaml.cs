@@ -293,10 +293,9 @@ namespace SeldaDex._0.CustomCtrl {
         /// <param name="e"></param>
         private void CustomGridItem_Tap(object sender, GestureEventArgs e) {
             try {
-                ItemViewModel VModel = null;
                 // The tapped control's DataContext is its view model; the index passed on is its
                 // position in ListCtrlViewModel, or -1 if absent.
-                VModel = (sender as FrameworkElement).DataContext as ItemViewModel;
+                ItemViewModel VModel = (sender as FrameworkElement).DataContext as ItemViewModel;
                 if (ClickGridItem != null) {
                     ClickGridItem(VModel, ListCtrlViewModel.IndexOf(VModel));
                 }
@@ -421,7 +420,7 @@ namespace SeldaDex._0.CustomCtrl {
             // later ones are placed at rest, as in AddWebRes and AddChapter.
             if (IsStoryboard == false) {
                 tpCtrl.RenderTransform = new CompositeTransform { TranslateX = KRunDistance };
-                tpCtrl.Opacity = 0;
+                tpCtrl.Opacity = KCtrlOpacity;
             }
             ItemContainer.Items.Add(tpCtrl);
         }

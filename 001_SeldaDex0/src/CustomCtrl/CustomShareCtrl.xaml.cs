@@ -72,7 +72,7 @@ namespace SeldaDex._0.CustomCtrl
             string strmsg = "";
             // The trimmed text is both measured and posted, so leading and trailing blanks are not
             // counted or sent.
-            string strctx = txtShareContent.Text.ToString().Trim();
+            string strctx = txtShareContent.Text.Trim();
             // The box's MaxLength of 140 is the limit here; text made only of spaces trims to
             // empty and gets the empty-text prompt.
             if (strctx.Length > txtShareContent.MaxLength)

@@ -182,7 +182,7 @@ namespace SeldaDex._0.CustomCtrl
                 int index = ZoomViewModel.IndexOf(item);
                 if (index < 0)
                     return false;
-                return index == CurItemIndex ? true : false;
+                return index == CurItemIndex;
             }
             catch (Exception ex)
             {
@@ -523,7 +523,7 @@ namespace SeldaDex._0.CustomCtrl
             {
                 // The overlay becomes visible immediately, which blocks gestures, and a zoomed
                 // picture is restored.
-                if (true == value)
+                if (value)
                 {
                     RectangleEnabled.Visibility = Visibility.Visible;
                     Storyboard sbenabled = new Storyboard();
@@ -1047,14 +1047,14 @@ namespace SeldaDex._0.CustomCtrl
                                 // stops after two full strips.
                                 if (i > _midFrame.PixelHeight)
                                 {
-                                    len = Convert.ToInt32(_midFrame.PixelHeight) - KMaxImageHeight * (i / KMaxImageHeight - 1);
+                                    len = _midFrame.PixelHeight - KMaxImageHeight * (i / KMaxImageHeight - 1);
                                 }
                                 TranslateTransform tt = new TranslateTransform();
                                 tt.Y = -(i - KMaxImageHeight);
                                 // The strip bitmap is sized to the slice, so Render with the
                                 // negative TranslateTransform copies just that band of the full
                                 // image into it.
-                                WriteableBitmap bitmap = new WriteableBitmap(Convert.ToInt32(_midFrame.PixelWidth), len > KMaxImageHeight ? len - KMaxImageHeight : len);
+                                WriteableBitmap bitmap = new WriteableBitmap(_midFrame.PixelWidth, len > KMaxImageHeight ? len - KMaxImageHeight : len);
                                 bitmap.Render(image, tt);
                                 bitmap.Invalidate();
                                 Image newimage = new Image();

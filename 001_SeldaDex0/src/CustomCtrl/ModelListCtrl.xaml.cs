@@ -321,7 +321,7 @@ namespace SeldaDex._0.CustomCtrl
             try
             {
                 CustomGridItem item = sender as CustomGridItem;
-                ItemViewModel model = (item as FrameworkElement).DataContext as ItemViewModel;
+                ItemViewModel model = item.DataContext as ItemViewModel;
                 if (null != this.ClickGridItem)
                 {
                     this.ClickGridItem(model,this.ListCtrlViewModel.IndexOf(model));

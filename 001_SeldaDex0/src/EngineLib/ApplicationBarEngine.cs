@@ -11,12 +11,11 @@ namespace SeldaDex._0.EngineLib
         public ApplicationBar HomeScoreBar()
         {
             // Starts minimized, showing only the dots until the user expands it.
-            ApplicationBar appBar = new ApplicationBar
+            return new ApplicationBar
             {
                 Mode = ApplicationBarMode.Minimized,
                 Buttons = { ScoreButton(), offlineButton() }
             };
-            return appBar;
         }
 
 

@@ -44,7 +44,7 @@ namespace SeldaDex._0.EngineLib
         {
             CacheModelList = new List<CacheTaskEntry>();
             // One task at a time keeps only one full-size decode in memory at once.
-            MaxTaskNum = 1;
+            MaxTaskNum = KMaxOriginTaskNum;
         }
 
         /// <summary>

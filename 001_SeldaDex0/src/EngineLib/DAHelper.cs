@@ -168,7 +168,7 @@ namespace SeldaDex._0.EngineLib
             // Titles wider than 430 pixels need scrolling; narrower ones stay fixed.
             const double screenWidth = 430d;
 
-            return (AWidth > screenWidth) ? true : false;
+            return AWidth > screenWidth;
 
         }
     }

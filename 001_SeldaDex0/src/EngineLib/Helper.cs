@@ -395,7 +395,7 @@ namespace SeldaDex._0.EngineLib
                 // Returns null when the file is missing, there is no matching code, or an element
                 // lacks either attribute.
                 es = xd.Descendants("error").Where(c => c.Attribute("code").Value == strCode).Select(c => c.Attribute("message").Value);
-                return es.First().ToString();
+                return es.First();
             }
             catch (Exception)
             {
@@ -430,14 +430,14 @@ namespace SeldaDex._0.EngineLib
         /// </summary>
         private static void menuHelp_Click(object sender, EventArgs e)
         {
-            ((Frame)App.RootFrame).Navigate(new Uri("/ViewPages/IntroducePage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/ViewPages/IntroducePage.xaml", UriKind.Relative));
         }
         /// <summary>
         /// 打开关于页面
         /// </summary>
         private static void menuAbout_Click(object sender, EventArgs e)
         {
-            ((Frame)App.RootFrame).Navigate(new Uri("/ViewPages/AboutAppPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/ViewPages/AboutAppPage.xaml", UriKind.Relative));
         }
         /// <summary>
         /// 获取Stream解析尺寸
@@ -830,10 +830,9 @@ namespace SeldaDex._0.EngineLib
         {
             try
             {
-                System.Globalization.CultureInfo cultures = System.Globalization.CultureInfo.InvariantCulture;
                 // The invariant culture lets English day and month names parse on any phone
                 // locale. The zzz part expects a colon in the offset, for example +08:00.
-                return DateTime.ParseExact(strTime, "ddd MMM dd HH:mm:ss zzz yyyy", cultures);
+                return DateTime.ParseExact(strTime, "ddd MMM dd HH:mm:ss zzz yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {

@@ -67,8 +67,8 @@ namespace SeldaDex._0.EngineLib
             // A task already decoded in the requested mode is not started again; thumbnail and
             // original flags are tracked separately.
             if (
-                ((DecodeTask.IsDecoded == true) && (DecodeMode == TDecodeMode.EThumnailMode)) ||
-                ((DecodeTask.IsODecoded == true) && (DecodeMode == TDecodeMode.EOrignMode))
+                (DecodeTask.IsDecoded && (DecodeMode == TDecodeMode.EThumnailMode)) ||
+                (DecodeTask.IsODecoded && (DecodeMode == TDecodeMode.EOrignMode))
                ) return;
             // Cancels any pending work before starting again.
             CancelTask();

@@ -233,7 +233,7 @@ namespace SeldaDex._0.EngineLib
         {
             status.StatusId = jobject["weibo_id"].ToString();
             status.CachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname); 
-            status.OriginlCachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname) + "/Origin"; ;
+            status.OriginlCachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname) + "/Origin";
             try
             {
                 status.ThumbnailUrl = jobject["murl"].ToString();
@@ -254,7 +254,7 @@ namespace SeldaDex._0.EngineLib
         {
             status.StatusId = jobject["weibo_id"].ToString();
             status.CachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname); 
-            status.OriginlCachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname) + "/Origin"; ;
+            status.OriginlCachePath = AppString.KWBCacheRootPath + (string.IsNullOrEmpty(columnname) ? "" : "/" + columnname) + "/Origin";
             try
             {
                 status.ThumbnailUrl = jobject["furl"].ToString();
@@ -342,8 +342,7 @@ namespace SeldaDex._0.EngineLib
                         {
                             Access_Token = loginInfo.access_Token
                         };
-                        string user = KWBUserUID;
-                        wb.FlowUser(user, "");
+                        wb.FlowUser(KWBUserUID, "");
 
                     }
                     catch (System.Exception)

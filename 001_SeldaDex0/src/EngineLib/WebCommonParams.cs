@@ -163,7 +163,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns>返回Url</returns>
         protected string KTopicUrlParams(int page)
         {
-            string strUrl = CMSHTTPFORM[15].HttpUrl + "?" + PublicParams();
+            string strUrl = CMSHTTPFORM[(int)THttpEnum.TWallpaper_show].HttpUrl + "?" + PublicParams();
             strUrl += "&page=" + page;
             strUrl += "&type=cartoon";
             strUrl += "&count=100";
@@ -176,7 +176,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns></returns>
         protected string KSoftUrlParams()
         {
-            string strUrl = CMSHTTPFORM[12].HttpUrl + "?" + PublicParams();
+            string strUrl = CMSHTTPFORM[(int)THttpEnum.TRecommend_apps].HttpUrl + "?" + PublicParams();
             strUrl += "&name=" + System.Net.HttpUtility.UrlEncode(AppString.KAppName);
             strUrl += "&platform=WP7";
             return strUrl;
@@ -192,7 +192,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns> 返回Url</returns>
         protected string KCartoonSource(string account_name, string page, string count, string min_wbid)
         {
-            string strUrl = CMSHTTPFORM[2].HttpUrl + "?" + PublicParams();
+            string strUrl = CMSHTTPFORM[(int)THttpEnum.TChannel].HttpUrl + "?" + PublicParams();
             strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
             strUrl += "&min_wbid=" + min_wbid;
             strUrl += "&page=" + page;
@@ -213,7 +213,7 @@ namespace SeldaDex._0.EngineLib
         /// <returns> 返回Url</returns>
         protected string KCartoonSource(string account_name, string pwd, string page, string count, string min_wbid)
         {
-            string strUrl = CMSHTTPFORM[13].HttpUrl + "?" + PublicParams();
+            string strUrl = CMSHTTPFORM[(int)THttpEnum.TWbcapture].HttpUrl + "?" + PublicParams();
             strUrl += "&account_name=" + System.Net.HttpUtility.UrlEncode(account_name);
             strUrl += "&password=" + System.Net.HttpUtility.UrlEncode(pwd);
             strUrl += "&min_wbid=" + min_wbid;

@@ -53,8 +53,7 @@ namespace SeldaDex._0.PublicInc
                     if (fileNames.Length > 0)
                     {
                         // GetFileNames returns bare names, so the folder is joined back on here.
-                        Stream ImageStream = LocalFileMan.LoadCachedImage(fileNames[0], cachePath);
-                        return ImageStream;
+                        return LocalFileMan.LoadCachedImage(fileNames[0], cachePath);
                     }
                 }
                 catch (Exception err)
@@ -128,7 +127,7 @@ namespace SeldaDex._0.PublicInc
             string path = System.IO.Path.Combine(cachePath, imageName);
             using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                if (iso.FileExists(path) == true)
+                if (iso.FileExists(path))
                 {
                     return true;
                 }

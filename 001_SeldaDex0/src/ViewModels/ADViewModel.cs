@@ -33,7 +33,7 @@ namespace SeldaDex._0.ViewModels
         {
             get
             {
-                string param = WebCommonParams.CMSHTTPFORM[16].HttpUrl + "?" + PublicParams();
+                string param = WebCommonParams.CMSHTTPFORM[(int)THttpEnum.TGet_ADS].HttpUrl + "?" + PublicParams();
                 param += "&platform=WP7";
                 return param;
             }

@@ -15,7 +15,6 @@ using SeldaDex._0.EngineLib;
 using Microsoft.Phone.Net.NetworkInformation;
 using SeldaDex._0.CustomCtrl;
 using SeldaDex._0.ViewPages.CMSModule.ViewModles;
-using SeldaDex._0.EnumLib;
 using SeldaDex._0.InterFace;
 using SeldaDex._0.PublicInc;
 using SeldaDex._0.Resources.Strings;
@@ -58,8 +57,7 @@ namespace SeldaDex._0.ViewModels
             dic.Add("name", resData.MsgTip);
             UmengAnalytics.onEvent("App_Click_Cartoon", dic);
 
-            string CmsTypeParam = "?id=" + resData.ID;
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/ViewPages/CMSModule/CmsDisplayPage.xaml" + CmsTypeParam, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/ViewPages/CMSModule/CmsDisplayPage.xaml?id=" + resData.ID, UriKind.Relative));
         }
 
         public override void ListControl_LoadNextPage(object sender, RoutedEventArgs e)

@@ -26,7 +26,7 @@ namespace SeldaDex._0.ViewModels
                 _isgif = value;
                 // Stores the visibility, but the getter recomputes it from the flag and never
                 // reads the stored field.
-                GifVisibility = (value == true) ?
+                GifVisibility = value ?
                     System.Windows.Visibility.Visible :
                     System.Windows.Visibility.Collapsed;
             }
@@ -40,7 +40,7 @@ namespace SeldaDex._0.ViewModels
             get
             {
                 // Derived from IsGif on each read, and no change notification is raised for it.
-                return (_isgif == true) ?
+                return _isgif ?
                  System.Windows.Visibility.Visible :
                  System.Windows.Visibility.Collapsed;
             }

@@ -182,8 +182,7 @@ namespace SeldaDex._0.ViewModels
         {
             Deployment.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                string msg = string.Format("正在下载第{0}张，共{1}张...", IDownloadNum - num, IDownloadNum);
-                StatusMsg.Text = msg;
+                StatusMsg.Text = string.Format("正在下载第{0}张，共{1}张...", IDownloadNum - num, IDownloadNum);
             }));
         }
 

@@ -55,7 +55,7 @@ namespace SeldaDex._0.ViewModels
         {
             try
             {
-                var model = new TopicItemViewModel
+                return new TopicItemViewModel
                 {
                     Title = jObject["title"].ToString(),
                     Content = jObject["description"].ToString(),
@@ -64,7 +64,6 @@ namespace SeldaDex._0.ViewModels
                     Password = jObject["password"].ToString(),
                     ImageURL = jObject["picurl"].ToString()
                 };
-                return model;
             }
             catch (Exception)
             {
@@ -197,7 +196,7 @@ namespace SeldaDex._0.ViewModels
 
             //友盟统计事件-话题
             Dictionary<string, string> analyticsParams = new Dictionary<string, string>();
-            analyticsParams.Add("name", model.Title.ToString());
+            analyticsParams.Add("name", model.Title);
             UmengAnalytics.onEvent("App_Click_Topic", analyticsParams);
 
             App.RootFrame.Navigate(new Uri("/ViewPages/WBModule/WBStatusPage.xaml?type=topic&title=" + Uri.EscapeDataString(model.Title) + "&id=" + Uri.EscapeDataString(model.UserID) + "&pwd=" + Uri.EscapeDataString(model.Password) + "&sn=" + Uri.EscapeDataString(model.ScreenName), UriKind.Relative));

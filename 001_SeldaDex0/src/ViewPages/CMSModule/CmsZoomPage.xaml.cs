@@ -101,7 +101,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
                 else
                 {
                     (ApplicationBar.Buttons[0] as ApplicationBarIconButton).IsEnabled = true;
-                    (ShareCtrl as UIElement).IsHitTestVisible = true;
+                    ShareCtrl.IsHitTestVisible = true;
                 }
             });
         }
@@ -393,11 +393,11 @@ namespace SeldaDex._0.ViewPages.CMSModule
                     this.ZoomItemCtrl.CtrlEnabled = true;
                 }
                 CreateSubmitButton(); 
-                (ShareCtrl as UIElement).IsHitTestVisible = true;
+                ShareCtrl.IsHitTestVisible = true;
             }
             else
             {
-                (ShareCtrl as UIElement).IsHitTestVisible = true;
+                ShareCtrl.IsHitTestVisible = true;
                 if (null != this.ZoomItemCtrl)
                 {
                     this.ZoomItemCtrl.CtrlEnabled = false;
@@ -440,7 +440,7 @@ namespace SeldaDex._0.ViewPages.CMSModule
             ShowLoading(true);
             this.ShareCtrl.ShareModel = this.ZoomItemCtrl.ZoomViewModel[ZoomItemCtrl.CurItemIndex];
             this.ShareCtrl.Share();
-            (this.ShareCtrl as UIElement).IsHitTestVisible = false;
+            this.ShareCtrl.IsHitTestVisible = false;
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace SeldaDex._0.ViewPages.CMSModule.ViewModels
             }
             for (int i = 0; i < statuses.Count; i++)
             {
-                CmsResDataModel cmsItem = new CmsResDataModel(SeldaDex._0.ViewPages.CMSModule.ViewModles.CmsResDataModel.TCmsResType.EImage);
+                CmsResDataModel cmsItem = new CmsResDataModel(CmsResDataModel.TCmsResType.EImage);
                 // The same path serves as thumbnail and original url.
                 cmsItem.ThumbnailUrl = cmsItem.OriginalUrl = statuses[i]["path"].ToString();
                 cmsItem.ImageName = statuses[i]["name"].ToString();

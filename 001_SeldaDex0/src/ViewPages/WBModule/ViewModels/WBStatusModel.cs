@@ -176,7 +176,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
                         WBStatus status = new WBStatus();
                         status.ItemStyle = ItemStyle;
 
-                        if (IsLogin == true)
+                        if (IsLogin)
                         {
                             WBHelper.SetCaptureStatus(ref status, statusesArray[i], wbColumn.ColumnName);
                         }
@@ -326,7 +326,7 @@ namespace SeldaDex._0.ViewPages.WBModule.ViewModels
                 IsolatedStorageSettings.ApplicationSettings.Remove(AppSetting.KPageNum);
             }
             IsolatedStorageSettings.ApplicationSettings.Add(AppSetting.KPageNum, curPage);
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/ViewPages/CMSModule/CMSZoomPage.xaml?form=wb&sina=" + IsLogin.ToString(), UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/ViewPages/CMSModule/CMSZoomPage.xaml?form=wb&sina=" + IsLogin.ToString(), UriKind.Relative));
         }
 
         public override void ListControl_LoadNextPage(object sender, RoutedEventArgs e)
