@@ -22,7 +22,7 @@ namespace WeiboSdk
         public static string RedirectUri = "";
     }
 
-    public enum SdkErrCode { SUCCESS, NET_UNUSUAL, SERVER_ERR, TIMEOUT, NETWORK_ERROR }
+    public enum SdkErrCode { SUCCESS, NET_UNUSUAL, SERVER_ERR, TIMEOUT }
 
     public enum SdkRequestType { SdkRequest_NormalMessages }
 

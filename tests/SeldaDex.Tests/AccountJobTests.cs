@@ -62,9 +62,9 @@ namespace SeldaDex.Tests
         {
             using var phone = new PhoneSession();
             string output = phone.Run(Settings(new[] { "tap Feedback", "appbar 0", "ok" }.Concat(SignIn.Skip(1))
-                .Concat(new[] { "appbar 0", "text txtContent great app", "appbar 0" }).ToArray()));
+                .Concat(new[] { "appbar 0", "text txtContent great app", "appbar 0", "tap Feedback", "network none", "text txtContent again", "appbar 0" }).ToArray()));
             InOrder(output, "[messagebox] 登录微博有好礼途径哦！:", "[navigate] back /ViewPages/Feedback.xaml", "[popup] 反馈的内容不能为空",
-                "[navigate] back /ModuleViewPage.xaml", "[popup] 反馈提交成功");
+                "[navigate] back /ModuleViewPage.xaml", "[popup] 反馈提交成功", "[popup] 无法连接到互联网");
             Assert.Matches("\"text\":\"@ExampleOfficial +great app\"", Home(phone));
         }
 

@@ -54,7 +54,7 @@ namespace SeldaDex._0.ViewPages
                   
                     #endregion
                     return;
-                case SdkErrCode.NETWORK_ERROR:        // 网络问题
+                case SdkErrCode.NET_UNUSUAL:        // 网络问题
                     #region
                     Helper.ShowToastPrompt(StringResources.STRING_NETWORK_ERROR_MSG);
                     
