@@ -97,7 +97,7 @@ namespace SeldaDex._0
             UmengAnalytics.setDebug(false);
             // Launching and Activated both pass the same key and channel, so usage is counted on
             // fresh starts and on returns from the background.
-            UmengAnalytics.onLaunching(AppStatistics.UMentKey, new string[] { CmsCommonParams.KMainChannel });
+            UmengAnalytics.onLaunching(AppStatistics.UmengKey, new string[] { CmsCommonParams.KMainChannel });
 
             //AppVersion
             VersionHelper vsHelper = new VersionHelper();
@@ -108,7 +108,7 @@ namespace SeldaDex._0
         // 初始启动时不会调用此代码
         private void Application_Activated(object sender, ActivatedEventArgs e)
         {
-            UmengAnalytics.onActivated(AppStatistics.UMentKey, new string[] { CmsCommonParams.KMainChannel });
+            UmengAnalytics.onActivated(AppStatistics.UmengKey, new string[] { CmsCommonParams.KMainChannel });
         }
 
         // 在应用程序正在停用时(例如，当在“后台”确定用户何时切换到另一个应用程序时)调用此代码

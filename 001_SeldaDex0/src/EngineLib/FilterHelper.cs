@@ -56,7 +56,7 @@ namespace SeldaDex._0.EngineLib
             {
                 var webClient = new WebClient();
                 webClient.OpenReadCompleted += webClient_OpenReadCompleted;
-                webClient.OpenReadAsync(new Uri(KServerStatus + KIsFilterHelper()+".json", UriKind.Absolute));
+                webClient.OpenReadAsync(new Uri(KServerStatus + KFilterFileName()+".json", UriKind.Absolute));
             }
             catch (Exception)
             {

@@ -19,7 +19,7 @@ namespace SeldaDex._0.EngineLib
         /// after this line runs.
         /// </summary>
         public void CheckVersion() {
-            UmengAnalytics.update(AppStatistics.UMentKey);
+            UmengAnalytics.update(AppStatistics.UmengKey);
             UmengAnalytics.UpdateEvent += new UmengAnalytics.UpdateEventHandler(UmengAnalytics_UpdateEvent);
             
         }

@@ -227,7 +227,7 @@ namespace SeldaDex._0.EngineLib
         /// 过滤开关文件名（主版本.次版本）
         /// </summary>
         /// <returns>版本号</returns>
-        protected static string KIsFilterHelper()
+        protected static string KFilterFileName()
         {
             string[] versions = AppString.KAppVersion.Split(new char[] { '.' });
             return versions[0] + "." + versions[1];

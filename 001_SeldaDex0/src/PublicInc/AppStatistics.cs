@@ -8,6 +8,6 @@ namespace SeldaDex._0.PublicInc
     public class AppStatistics
     {
         static public String DeviceUID = "DiversUID";
-        static public String UMentKey = "YOUR_UMENG_APP_KEY";
+        static public String UmengKey = "YOUR_UMENG_APP_KEY";
     }
 }
