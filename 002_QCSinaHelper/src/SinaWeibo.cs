@@ -89,7 +89,7 @@ namespace QCSinaHelper
             cmn.count = count.ToString();
             cmn.page = page.ToString();
             cmn.feature = feature.ToString();
-            engine.RequestCmd(SdkRequestType.SdkRequest_NormalMessages, cmn, new SdkNetEngine.SdkCallBack(Friends_CallBack));
+            engine.RequestCmd(SdkRequestType.FRIENDS_TIMELINE, cmn, new SdkNetEngine.SdkCallBack(Friends_CallBack));
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace QCSinaHelper
             {
                 // Any exception from starting the login is swallowed, so LoginCallBack may never
                 // be raised for that attempt.
-                ClientOAuth.GetAccessToken(UserID, Password, new OAuth2LoginBack(ClentOuthLoginBack));
+                ClientOAuth.GetAccessToken(UserID, Password, new OAuth2LoginBack(ClientOAuthLoginBack));
             }
             catch (Exception)
             {
@@ -200,7 +200,7 @@ namespace QCSinaHelper
         /// <param name="isSucess"></param>
         /// <param name="err"></param>
         /// <param name="response"></param>
-        private void ClentOuthLoginBack(bool isSucess, SdkAuthError err, SdkAuth2Res response)
+        private void ClientOAuthLoginBack(bool isSucess, SdkAuthError err, SdkAuth2Res response)
         {
             if (LoginCallBack != null) 
             {
@@ -213,7 +213,7 @@ namespace QCSinaHelper
         /// </summary>
         /// <param name="UserUID"></param>
         /// <param name="UserScreen_Name"></param>
-        public void FlowUser(string UserUID,string UserScreen_Name)
+        public void FollowUser(string UserUID,string UserScreen_Name)
         {
             //参数：uid、screen_name。uid和screen_name二者选其一
             //https://api.weibo.com/2/friendships/create.json

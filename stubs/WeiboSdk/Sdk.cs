@@ -24,7 +24,7 @@ namespace WeiboSdk
 
     public enum SdkErrCode { SUCCESS, NET_UNUSUAL, SERVER_ERR, TIMEOUT }
 
-    public enum SdkRequestType { SdkRequest_NormalMessages }
+    public enum SdkRequestType { FRIENDS_TIMELINE }
 
     public class SdkResponse
     {

@@ -342,7 +342,7 @@ namespace SeldaDex._0.EngineLib
                         {
                             Access_Token = loginInfo.access_Token
                         };
-                        wb.FlowUser(KWBUserUID, "");
+                        wb.FollowUser(KWBUserUID, "");
 
                     }
                     catch (System.Exception)
