@@ -12,7 +12,7 @@ data="${PHONE_DATA:-phone-data}"
 state="${data%/}.server-state.json"
 
 # Build when an output is missing or a source is newer than it.
-if [ ! -f "$server" ] || [ ! -f "$phone" ] || [ -n "$(find src 002_QCSinaHelper stubs -newer "$phone" -type f \
+if [ ! -f "$server" ] || [ ! -f "$phone" ] || [ -n "$(find src stubs -newer "$phone" -type f \
     \( -name '*.cs' -o -name '*.xaml' -o -name '*.csproj' -o -name '*.resx' -o -path 'stubs/Server/data/*' \) -not -path '*/bin/*' -not -path '*/obj/*' -print -quit)" ]; then
   dotnet build SeldaDex.sln -v q >&2 || exit 1
 fi
